@@ -1,0 +1,8 @@
+using System;
+
+namespace Talrotro.Util {
+    public interface ILockReleaseToken : IDisposable {
+        bool IsReleased { get; }
+        void Release();
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+namespace PrideMex.ApplicationDatabase
+{
+    internal interface IDatabaseFacade : IApplicationDatabase, IDisposable
+    {
+        event EventHandler Disposed;
+    }
+}

@@ -1,0 +1,4 @@
+namespace PrideMex.ApplicationDatabase
+{
+    delegate StorageInstance StorageInstanceCreator();
+}

@@ -1,0 +1,8 @@
+namespace PrideMex.ApplicationDatabase {
+    public enum VersionState {
+        Unknown,
+        Known,
+        Installed,
+        Verifyed
+    }
+}
