@@ -47,7 +47,7 @@ namespace Talrotro.Messaging.EventBus
             try
             {
                 EventBusRequest oneway = new EventBusRequest();
-                oneway.Msg.AdminEvent = new AdminEvent() {
+                oneway.Msg.AdminEvent = new Msg.AdminEvent() {
                     EventType = AdminEventUtil.ToString(AdminEventType.JOIN),
                     SessionId = topic.SessionId,
                     Topic = topic.TopicId
@@ -72,7 +72,7 @@ namespace Talrotro.Messaging.EventBus
             try
             {
                 EventBusRequest oneway = new EventBusRequest();
-                oneway.Msg.AdminEvent = new AdminEvent()
+                oneway.Msg.AdminEvent = new Msg.AdminEvent()
                 {
                     EventType = AdminEventUtil.ToString(AdminEventType.LEAVE),
                     SessionId = topic.SessionId,
@@ -98,7 +98,7 @@ namespace Talrotro.Messaging.EventBus
             try
             {
                 EventBusRequest oneway = new EventBusRequest();
-                oneway.Msg.AdminEvent = new AdminEvent()
+                oneway.Msg.AdminEvent = new Msg.AdminEvent()
                 {
                     EventType = AdminEventUtil.ToString(AdminEventType.TOPIC_READY),
                     SessionId = topic.SessionId,
@@ -118,7 +118,7 @@ namespace Talrotro.Messaging.EventBus
             try
             {
                 EventBusRequest oneway = new EventBusRequest();
-                oneway.Msg.AdminEvent = new AdminEvent()
+                oneway.Msg.AdminEvent = new Msg.AdminEvent()
                 {
                     EventType = AdminEventUtil.ToString(AdminEventType.TOPIC_CLOSE),
                     SessionId = topic.SessionId,

@@ -232,7 +232,7 @@ namespace Talrotro.Messaging.EventBus
             String sessionId = subscribe.SessionId;
             String topicId = subscribe.Topic;
 
-            OpenTopicParams topicParam = subscribe.OpenTopicParams ?? new OpenTopicParams();
+            Msg.OpenTopicParams topicParam = subscribe.OpenTopicParams ?? new Msg.OpenTopicParams();
 
             lock (d_lock)
             {
@@ -367,7 +367,7 @@ namespace Talrotro.Messaging.EventBus
         {
             AdminEventType adminEventType;
 
-            AdminEvent adminEvent = msg.AdminEvent;
+            Msg.AdminEvent adminEvent = msg.AdminEvent;
 
             adminEventType = AdminEventUtil.FromString(adminEvent.EventType);
 
@@ -388,7 +388,7 @@ namespace Talrotro.Messaging.EventBus
             Topic topic;
             Client fromClient;
 
-            AdminEvent adminEvent = msg.AdminEvent;
+            Msg.AdminEvent adminEvent = msg.AdminEvent;
 
             String sessionId = adminEvent.SessionId;
             String topicId = adminEvent.Topic;
@@ -408,7 +408,7 @@ namespace Talrotro.Messaging.EventBus
         {
             EventBusResponse resp = new EventBusResponse();
 
-            resp.Msg.AdminEvent = new AdminEvent()
+            resp.Msg.AdminEvent = new Msg.AdminEvent()
             {
                 EventType = AdminEventUtil.ToString(AdminEventType.BROKER_INFO)
             };
@@ -448,7 +448,7 @@ namespace Talrotro.Messaging.EventBus
             {
                 Client client = d_clients.FindClient(endpoint);
 
-                ICollection<Subscription> subscriptions = d_subscriptions.FindSubscriptionsByClientId(client.ClientId);
+                ICollection<Subscription> subscriptions = new List<Subscription>(d_subscriptions.FindSubscriptionsByClientId(client.ClientId));
 
                 Topic topic;
                 Client toClient;
@@ -513,7 +513,7 @@ namespace Talrotro.Messaging.EventBus
         {
             EventBusResponse resp = new EventBusResponse();
 
-            resp.Msg.AdminEvent = new AdminEvent()
+            resp.Msg.AdminEvent = new Msg.AdminEvent()
             {
                 EventType = AdminEventUtil.ToString(AdminEventType.TOPIC_INFO),
                 SessionId = topic.SessionId,

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace Talrotro.Util
 {
-    public class DynamicBufferPool : IBufferPool
+    public partial class DynamicBufferPool : IBufferPool
     {
         private class BufferPoolInternal
         {

@@ -69,7 +69,7 @@ namespace Talrotro.Messaging.EventBus
 
             d_endpoint = endpoint;
 
-            var asyncResult = connection.BeginConnect(true);
+            var asyncResult = connection.BeginConnect(true, null, null);
             connection.EndConnect(asyncResult);
 
             var request = new EventBusRequest();

@@ -9,6 +9,7 @@ namespace Talrotro.Messaging {
         public string SecurityDescriptor;
 
         public static string GetAllowAllAndLowIntegritySecurityDescriptorString() {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT) return null;
             StringBuilder sb = new StringBuilder();
             sb.Append("S:(ML;;NW;;;LW)");
             sb.Append("D:");

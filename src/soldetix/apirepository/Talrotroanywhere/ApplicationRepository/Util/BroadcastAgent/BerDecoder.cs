@@ -2,14 +2,12 @@ using System;
 using System.IO;
 using System.Text;
 
-using Talrotrolp.Bravelor.com.talrotro.ber;
 using Talrotrolp.Bravelor.impl.infr.io;
 using Talrotrolp.Bravelor.impl.infr.codec.ber;
 using Talrotrolp.Bravelor.impl.infr.util;
 
 namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
 {
-    using AttributeInfo = EncodeableParserAttributes.AttributeInfo;
 
     internal class BerDecoderUtil_UniversalManipulator : ObjectAttributeManipulator
     {

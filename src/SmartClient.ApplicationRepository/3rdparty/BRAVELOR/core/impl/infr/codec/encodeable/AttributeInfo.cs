@@ -2,6 +2,9 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
 {
     public sealed class AttributeInfo
     {
+        // formatting modes by attribute type
+        public const int STRING = ber.BerConstants.TEXT, SEQUENCE = ber.BerConstants.DEFAULT, INT4 = ber.BerConstants.DEC;
+
         #region Public Properties
 
         public bool Unsigned
@@ -55,7 +58,7 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
                    formattingMode,
                    name,
                    false,
-                   null)
+                   (object)null)
         { }
 
         public AttributeInfo(
@@ -67,7 +70,7 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
                    formattingMode,
                    name,
                    isUnsigned,
-                   null)
+                   (object)null)
         { }
 
         public AttributeInfo(
