@@ -9,14 +9,9 @@ namespace PrideMex.ApplicationRepository
     using System.Threading;
     using PrideMex.ApplicationDatabase;
     using PrideMex.ApplicationRepository.Service.Messaging;
-    using PrideMex.ApplicationRepository.Update;
     using PrideMex.Util;
-    using PrideMex.Util.ApplicationException;
     using PrideMex.Util.AssemblyBinding;
-    using PrideMex.Util.Collections;
     using PrideMex.Util.Deployment;
-    using PrideMex.Util.Shell;
-    using PrideMex.Util.Security;
     
     /// <summary>
     /// <see cref="SmartClientApplicationRepository">See docs in SmartClientApplicationRepository</see>

@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 
 using PrideMex.Util;
 using PrideMex.Util.Deployment;
-using PrideMex.Util.FileSigning;
 
 namespace PrideMex.ApplicationRepository
 {

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Xml.Serialization;
 using System.Diagnostics;
 using PrideMex.Util;
-using PrideMex.Util.Entitlements;
 using PrideMex.Util.Deployment;
 
 namespace PrideMex.ApplicationRepository.DevSupport

@@ -1,4 +1,3 @@
-using PrideMex.ApplicationRepository.Installer;
 
 namespace PrideMex.ApplicationRepository
 {

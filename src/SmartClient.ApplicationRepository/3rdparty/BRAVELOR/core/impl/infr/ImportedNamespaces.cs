@@ -6,4 +6,3 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.visitor { }
 namespace Talrotrolp.Bravelor.impl.infr.codec.protocol.encoders.v12 { }
 namespace Talrotrolp.Bravelor.impl.utils.schemautils { }
 namespace Talrotrolp.Util { }
-namespace PrideMex.Util { }

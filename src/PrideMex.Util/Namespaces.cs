@@ -1,0 +1,4 @@
+// Imported by ApplicationDatabaseInternal.cs; nothing the repository uses lives in it.
+namespace PrideMex.Util.Diagnostics
+{
+}
