@@ -65,6 +65,7 @@ namespace PrideMex.ApplicationDatabase
                 try
                 {
                     _connection.Open();
+                    SwitchOnForeignKeys(_connection);
                 }
                 catch (Exception ex)
                 {
@@ -86,7 +87,7 @@ namespace PrideMex.ApplicationDatabase
 
         public SQLiteConnection GetConnection()
         {
-            return (SQLiteConnection)_connection.Clone();
+            return SwitchOnForeignKeys((SQLiteConnection)_connection.Clone());
         }
 
         public void Dispose()
@@ -138,6 +139,7 @@ namespace PrideMex.ApplicationDatabase
                 try
                 {
                     _connection.Open();
+                    SwitchOnForeignKeys(_connection);
                     VerifySchema();
                     CheckForDatabaseCorruption();
 
@@ -162,6 +164,7 @@ namespace PrideMex.ApplicationDatabase
                         _logger(LoggingLevel.Normal, "Copied backup file {0} in place of the database file", backupPath);
 
                         _connection.Open();
+                        SwitchOnForeignKeys(_connection);
                         VerifySchema();
 
                         return;
@@ -175,6 +178,7 @@ namespace PrideMex.ApplicationDatabase
             }
 
             _connection.Open();
+            SwitchOnForeignKeys(_connection);
             CreateSchema();
         }
 
@@ -222,6 +226,19 @@ namespace PrideMex.ApplicationDatabase
             {
                 command.ExecuteNonQuery();
             }
+        }
+
+        /// <summary>
+        /// System.Data.SQLite takes foreign keys to be on by default and sends no PRAGMA for ForeignKeys = true,
+        /// but the system's libsqlite3 opens each connection with them off, and then ON DELETE CASCADE does nothing.
+        /// </summary>
+        private static SQLiteConnection SwitchOnForeignKeys(SQLiteConnection connection)
+        {
+            using (SQLiteCommand command = new SQLiteCommand("PRAGMA foreign_keys = ON", connection))
+            {
+                command.ExecuteNonQuery();
+            }
+            return connection;
         }
 
         private bool CheckForeignKeys()

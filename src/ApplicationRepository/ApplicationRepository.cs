@@ -38,12 +38,12 @@ namespace PrideMex.ApplicationRepository
 			this._deploymentManager = mockManager;
 		}
 
-        private void GetApplicationAndVersion(string progId, string versionString, out BlpApplication app, out BlpVersion vers)
+        private void GetApplicationAndVersion(string progId, string versionString, out JaltetraApplication app, out JaltetraVersion vers)
         {
             app = null;
             vers = null;
 
-            BlpAppVersions[] apps = _deploymentManager.GetApplicationVersions(
+            JaltetraAppVersions[] apps = _deploymentManager.GetApplicationVersions(
                 new ApplicationToken { Token = progId, Type = ApplicationTokenType.ProgId },
                 new VersionToken { Token = versionString, Type = VersionTokenType.RepositoryPublishedVersion });
 
@@ -58,8 +58,8 @@ namespace PrideMex.ApplicationRepository
 	    {
             lock (_syncObject)
             {
-                BlpApplication app = null;
-                BlpVersion vers = null;
+                JaltetraApplication app = null;
+                JaltetraVersion vers = null;
                 GetApplicationAndVersion(progId, version, out app, out vers);
 
                 ReportHit(app.AppId, launchTime, app.ProgId, version, launchMethod, isDevApp);
@@ -67,9 +67,9 @@ namespace PrideMex.ApplicationRepository
             }
         }
 
-        public BlpAppVersions[] GetApplicationVersions(ApplicationToken app, VersionToken vers)
+        public JaltetraAppVersions[] GetApplicationVersions(ApplicationToken app, VersionToken vers)
         {
-            BlpAppVersions[] apps = null;
+            JaltetraAppVersions[] apps = null;
             lock (_syncObject)
             {
                 apps= _deploymentManager.GetApplicationVersions(app, vers);
@@ -124,7 +124,7 @@ namespace PrideMex.ApplicationRepository
             {
                 List<VersionRedirectInfo> versionRedirects = new List<VersionRedirectInfo>();
 
-                BlpFile[] files = KeyPACAssemblies.GetGlobalDomainPreloadAssemblies();
+                JaltetraFile[] files = KeyPACAssemblies.GetGlobalDomainPreloadAssemblies();
                 return new GlobalDomainAssemblies
                 {
                     Files = files,
@@ -249,24 +249,24 @@ namespace PrideMex.ApplicationRepository
             this._deploymentManager.SetLastAccessDate(versionId, now);
         }
 
-        public string DemandFilePath(ApplicationDescription description, BlpFile file, bool keepAlive)
+        public string DemandFilePath(ApplicationDescription description, JaltetraFile file, bool keepAlive)
         {
             return _deploymentManager.DemandFilePath(description, file, keepAlive);
         }
 
-        public IEnumerable<BlpFileVersion> FindInstalledVersionsOf(string appId, BlpFile file)
+        public IEnumerable<JaltetraFileVersion> FindInstalledVersionsOf(string appId, JaltetraFile file)
         {
             return _deploymentManager.FindInstalledVersionsOf(appId, file);
         }
 
-        public string GetLocalFilePath(ApplicationDescription description, BlpFile file)
+        public string GetLocalFilePath(ApplicationDescription description, JaltetraFile file)
         {
             return _deploymentManager.GetLocalFilePath(description, file);
         }
 
-        public void UpdateInfo(BlpApplication application, BlpVersion version)
+        public void UpdateInfo(JaltetraApplication application, JaltetraVersion version)
         {
-            DatabaseManager.Current.SaveAppVersions(application, new BlpVersion[] { version });
+            DatabaseManager.Current.SaveAppVersions(application, new JaltetraVersion[] { version });
         }
 
         /// <summary>
@@ -285,8 +285,8 @@ namespace PrideMex.ApplicationRepository
 
 		public string GetMetadataFile(string progId, string versionString)
 		{
-			BlpApplication app = null;
-			BlpVersion vers = null;
+			JaltetraApplication app = null;
+			JaltetraVersion vers = null;
             GetApplicationAndVersion(progId, versionString, out app, out vers);
 
 			return _deploymentManager.GetMetadataFile(app, vers);
@@ -294,8 +294,8 @@ namespace PrideMex.ApplicationRepository
 
 		public void ExportVersion(string progId, string versionString, string path)
 		{
-			BlpApplication app = null;
-			BlpVersion vers = null;
+			JaltetraApplication app = null;
+			JaltetraVersion vers = null;
             GetApplicationAndVersion(progId, versionString, out app, out vers);
 
 			_deploymentManager.ExportVersion(app, vers,path);

@@ -18,7 +18,7 @@ namespace PrideMex.ApplicationRepository
       /// <param name="actual">Actual</param>
       /// <param name="checkHash">Compare the hash of the actual to the hash of expected</param>
       /// <returns>true if actual matches expected, false otherwise</returns>
-      public static bool Match(BlpFile expected, LocalFile actual, bool checkHash)
+      public static bool Match(JaltetraFile expected, LocalFile actual, bool checkHash)
       {
          try
          {
@@ -76,7 +76,7 @@ namespace PrideMex.ApplicationRepository
          return false;
       }
 
-      private static Exception CreateHashMismatchException(byte[] hash, BlpFile file)
+      private static Exception CreateHashMismatchException(byte[] hash, JaltetraFile file)
       {
          string m = string.Format("ServerHash: {0}, ClientHash: {1}", BitConverter.ToString(file.Hash), BitConverter.ToString(hash));
          return new ApplicationException(m);

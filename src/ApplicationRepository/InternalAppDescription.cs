@@ -14,11 +14,11 @@ namespace PrideMex.ApplicationRepository
    internal class InternalAppDescription : ApplicationDescription
    {
       private readonly bool _isFullyInstalled;
-      public InternalAppDescription(BlpApplication application, BlpVersion version, VersionManifest versionManifest, string localDirectory, bool isDevApp, string devStreamPath)
+      public InternalAppDescription(JaltetraApplication application, JaltetraVersion version, VersionManifest versionManifest, string localDirectory, bool isDevApp, string devStreamPath)
          : this( application, version, versionManifest, localDirectory, isDevApp, devStreamPath, new VersionManifestRedirects[] { })
       {
       }
-      public InternalAppDescription(BlpApplication application, BlpVersion version, VersionManifest versionManifest, string localDirectory, bool isDevApp, string devStreamPath, VersionManifestRedirects[] versionManifestRedirects)
+      public InternalAppDescription(JaltetraApplication application, JaltetraVersion version, VersionManifest versionManifest, string localDirectory, bool isDevApp, string devStreamPath, VersionManifestRedirects[] versionManifestRedirects)
          : base(application, version, versionManifest, localDirectory, isDevApp, devStreamPath, versionManifestRedirects)
       {
          _privateBinPaths = ExtractPrivateBinPaths(versionManifest);
@@ -59,7 +59,7 @@ namespace PrideMex.ApplicationRepository
             {
                throw new ApplicationException("_mainAssembly is not valid.");
             }
-            foreach (BlpFile file in versionManifest.Files)
+            foreach (JaltetraFile file in versionManifest.Files)
             {
                if (file.IsPacFile())
                {

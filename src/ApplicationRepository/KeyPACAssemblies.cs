@@ -28,24 +28,24 @@ namespace PrideMex.ApplicationRepository
       /// cannot be loaded on demands as it would cause a deadlock.
       /// </summary>
       /// <returns>Tiny list of assemblies that have to be preloaded</returns>
-      public static BlpFile[] GetGlobalDomainPreloadAssemblies()
+      public static JaltetraFile[] GetGlobalDomainPreloadAssemblies()
       {
-         List<BlpFile> tinyListOfcoreAssemblies = new List<BlpFile>();
+         List<JaltetraFile> tinyListOfcoreAssemblies = new List<JaltetraFile>();
 
          return tinyListOfcoreAssemblies.ToArray();
       }
 
       #region Helper functions
 
-      private static BlpFile ComposePACDll(string fullAssemblyName)
+      private static JaltetraFile ComposePACDll(string fullAssemblyName)
       {
          return ComposePACFile(fullAssemblyName, false);
       }
 
-      private static BlpFile ComposePACFile(string fullAssemblyName, bool isExe)
+      private static JaltetraFile ComposePACFile(string fullAssemblyName, bool isExe)
       {
          AssemblyName aname = new AssemblyName(fullAssemblyName);
-         BlpFile file = new BlpFile();
+         JaltetraFile file = new JaltetraFile();
          file.FullTrustFlag = true;
          file.FullAssemblyName = fullAssemblyName;
          file.IsPAC = true;

@@ -22,9 +22,9 @@ namespace PrideMex.ApplicationRepository
          return null;
       }
       //Returns all the version information found in the local cache directory
-      public static Dictionary<Guid, List<BlpVersionNumber>> GetLocalVersionInformation(string applicationsDirectory)
+      public static Dictionary<Guid, List<JaltetraVersionNumber>> GetLocalVersionInformation(string applicationsDirectory)
       {
-         var localVersions = new Dictionary<Guid, List<BlpVersionNumber>>();
+         var localVersions = new Dictionary<Guid, List<JaltetraVersionNumber>>();
          var appDirs = Directory.GetDirectories(applicationsDirectory);
          string appIdStr = string.Empty;
          foreach (var appDir in appDirs)
@@ -43,11 +43,11 @@ namespace PrideMex.ApplicationRepository
                      string versionStr = GetDirectoryName(versionDir);
                      if (versionStr == null)
                         continue;
-                     var version = BlpVersionNumber.Parse(versionStr);
-                     List<BlpVersionNumber> versions;
+                     var version = JaltetraVersionNumber.Parse(versionStr);
+                     List<JaltetraVersionNumber> versions;
                      if (!localVersions.TryGetValue(appId, out versions))
                      {
-                        versions = new List<BlpVersionNumber>();
+                        versions = new List<JaltetraVersionNumber>();
                         localVersions[appId] = versions;
                      }
                      versions.Add(version);

@@ -197,7 +197,7 @@ namespace PrideMex.ApplicationRepository
             {
               foreach (var bundledFile in bundledApplication.Files)
               {
-                if (bundledFile.VerificationResult == FileVerificationResult.VERIFY_OK)
+                if (bundledFile.VerificationResult == BundledFileVerificationResult.Verified)
                   LinkBundledFile(bundledFile);
               }
             }

@@ -487,7 +487,7 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
                         secureProxyPort = data.SecureProxyPort
                     },
                     downloadDirectory = data.DownloadDirectory,
-                    isNORNENIACitrix = ConfigSettings.Instance.IsNORNENIACitrixEnvironment
+                    isBBACitrix = ConfigSettings.Instance.IsBBACitrixEnvironment
                 };
             }
             catch (Exception ex)
@@ -695,7 +695,7 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
                 var list = _appRepository.FindInstalledVersionsOf(appId, file);
 
                 FillGenericResult(responseWrapper.Response.FindInstalledVersionsOf.result, 0, null);
-                var files = new List<Schemas.JaltetraFileVersion>();
+                var files = new List<Schemas.BlpFileVersion>();
                 foreach (var version in list)
                 {
                     files.Add(version.Convert());

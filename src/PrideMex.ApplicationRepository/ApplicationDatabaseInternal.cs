@@ -332,10 +332,10 @@ namespace PrideMex.ApplicationDatabase {
         public IEnumerable<JaltetraFileVersion> GetInstalledFiles() {
             return this._database.Execute(
                 SelectFileDataCols + ", AppId,VersionId,VersionNumber,Vers.TrustLevel " + SelectFileDataFrom +
-                " JOIN Vers USING (VersionId) WHERE IsInstalled  GROUP BY FileId" +
+                " JOIN Vers USING (VersionId) JOIN VerState USING (VersionId) WHERE IsInstalled  GROUP BY FileId" +
                 " UNION ALL " +
                 SelectPacFileDataCols + ", AppId,VersionId,VersionNumber,Vers.TrustLevel " + SelectPacFileDataFrom +
-                " JOIN Vers USING (VersionId) WHERE IsInstalled GROUP BY FileId",
+                " JOIN Vers USING (VersionId) JOIN VerState USING (VersionId) WHERE IsInstalled GROUP BY FileId",
                 ReadFileVersion).ToList();
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using PrideMex.Util;
 using PrideMex.Util.Deployment;
+using PrideMex.Util.Log;
 
 namespace PrideMex.ApplicationRepository
 {

@@ -17,9 +17,9 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         /// </summary>
         /// <param name="securityPolicy">The security policy.</param>
         /// <returns></returns>
-        public static Schemas.JaltetraSecurityPolicy Convert(this JaltetraSecurityPolicy securityPolicy)
+        public static Schemas.BlpSecurityPolicy Convert(this JaltetraSecurityPolicy securityPolicy)
         {
-            return new Schemas.JaltetraSecurityPolicy()
+            return new Schemas.BlpSecurityPolicy()
             {
                 HashMethod = securityPolicy.HashMethod,
                 Policy = securityPolicy.Policy,
@@ -33,7 +33,7 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         /// </summary>
         /// <param name="securityPolicy">The security policy.</param>
         /// <returns></returns>
-        public static JaltetraSecurityPolicy Convert(this Schemas.JaltetraSecurityPolicy securityPolicy)
+        public static JaltetraSecurityPolicy Convert(this Schemas.BlpSecurityPolicy securityPolicy)
         {
             return new JaltetraSecurityPolicy()
             {
@@ -195,7 +195,7 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
             Schemas.VersionManifest convertedVersionManifest = new Schemas.VersionManifest();
             if (versionManifest.Dirs != null)
             {
-                convertedVersionManifest.Dirs = new List<Schemas.JaltetraDir>();
+                convertedVersionManifest.Dirs = new List<Schemas.BlpDir>();
                 foreach (var dir in versionManifest.Dirs)
                 {
                     convertedVersionManifest.Dirs.Add(Convert(dir));
@@ -203,7 +203,7 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
             }
             if (versionManifest.Files != null)
             {
-                convertedVersionManifest.Files = new List<Schemas.JaltetraFile>();
+                convertedVersionManifest.Files = new List<Schemas.BlpFile>();
                 foreach (var file in versionManifest.Files)
                 {
                     convertedVersionManifest.Files.Add(Convert(file));
@@ -247,9 +247,9 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         /// </summary>
         /// <param name="jaltetraDir">The JALTETRA dir.</param>
         /// <returns></returns>
-        public static Schemas.JaltetraDir Convert(this JaltetraDir jaltetraDir)
+        public static Schemas.BlpDir Convert(this JaltetraDir jaltetraDir)
         {
-            Schemas.JaltetraDir convertedJaltetraDir = new Schemas.JaltetraDir();
+            Schemas.BlpDir convertedJaltetraDir = new Schemas.BlpDir();
             convertedJaltetraDir.AppRelativePath = jaltetraDir.AppRelativePath;
             return convertedJaltetraDir;
         }
@@ -259,7 +259,7 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         /// </summary>
         /// <param name="jaltetraDir">The JALTETRA dir.</param>
         /// <returns></returns>
-        public static JaltetraDir Convert(this Schemas.JaltetraDir jaltetraDir)
+        public static JaltetraDir Convert(this Schemas.BlpDir jaltetraDir)
         {
             JaltetraDir convertedJaltetraDir = new JaltetraDir();
             convertedJaltetraDir.AppRelativePath = jaltetraDir.AppRelativePath;
@@ -271,9 +271,9 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         /// </summary>
         /// <param name="jaltetraFile">The JALTETRA file.</param>
         /// <returns></returns>
-        public static Schemas.JaltetraFile Convert(this JaltetraFile jaltetraFile)
+        public static Schemas.BlpFile Convert(this JaltetraFile jaltetraFile)
         {
-            Schemas.JaltetraFile convertedJaltetraFile = new Schemas.JaltetraFile();
+            Schemas.BlpFile convertedJaltetraFile = new Schemas.BlpFile();
             convertedJaltetraFile.AppRelativePath = jaltetraFile.AppRelativePath;
             convertedJaltetraFile.FullAssemblyName = jaltetraFile.FullAssemblyName;
             convertedJaltetraFile.FullTrustFlag = jaltetraFile.FullTrustFlag;
@@ -292,7 +292,7 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         /// </summary>
         /// <param name="jaltetraFile">The JALTETRA file.</param>
         /// <returns></returns>
-        public static JaltetraFile Convert(this Schemas.JaltetraFile jaltetraFile)
+        public static JaltetraFile Convert(this Schemas.BlpFile jaltetraFile)
         {
             JaltetraFile convertedJaltetraFile = new JaltetraFile();
             convertedJaltetraFile.AppRelativePath = jaltetraFile.AppRelativePath;
@@ -313,9 +313,9 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         /// </summary>
         /// <param name="jaltetraVersionInfo">The JALTETRA version info.</param>
         /// <returns></returns>
-        public static Schemas.JaltetraVersionInfo Convert(this JaltetraVersionInfo jaltetraVersionInfo)
+        public static Schemas.BlpVersionInfo Convert(this JaltetraVersionInfo jaltetraVersionInfo)
         {
-            Schemas.JaltetraVersionInfo convertedJaltetraVersionInfo = new Schemas.JaltetraVersionInfo();
+            Schemas.BlpVersionInfo convertedJaltetraVersionInfo = new Schemas.BlpVersionInfo();
             convertedJaltetraVersionInfo.AppId = jaltetraVersionInfo.AppId;
             convertedJaltetraVersionInfo.FullTrustFlag = jaltetraVersionInfo.FullTrustFlag;
             convertedJaltetraVersionInfo.TrustLevel = jaltetraVersionInfo.TrustLevel;
@@ -328,7 +328,7 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         /// </summary>
         /// <param name="jaltetraVersionInfo">The JALTETRA version info.</param>
         /// <returns></returns>
-        public static JaltetraVersionInfo Convert(this Schemas.JaltetraVersionInfo jaltetraVersionInfo)
+        public static JaltetraVersionInfo Convert(this Schemas.BlpVersionInfo jaltetraVersionInfo)
         {
             JaltetraVersionInfo convertedJaltetraVersionInfo = new JaltetraVersionInfo();
             convertedJaltetraVersionInfo.AppId = jaltetraVersionInfo.AppId;
@@ -342,9 +342,9 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         /// </summary>
         /// <param name="jaltetraVersionNumber">The JALTETRA version number.</param>
         /// <returns></returns>
-        public static Schemas.JaltetraVersionNumber Convert(this JaltetraVersionNumber jaltetraVersionNumber)
+        public static Schemas.BlpVersionNumber Convert(this JaltetraVersionNumber jaltetraVersionNumber)
         {
-            Schemas.JaltetraVersionNumber convertedJaltetraVersionNumber = new Schemas.JaltetraVersionNumber();
+            Schemas.BlpVersionNumber convertedJaltetraVersionNumber = new Schemas.BlpVersionNumber();
             convertedJaltetraVersionNumber.Build = jaltetraVersionNumber.Build;
             convertedJaltetraVersionNumber.Major = jaltetraVersionNumber.Major;
             convertedJaltetraVersionNumber.Minor = jaltetraVersionNumber.Minor;
@@ -357,7 +357,7 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         /// </summary>
         /// <param name="jaltetraVersionNumber">The JALTETRA version number.</param>
         /// <returns></returns>
-        public static JaltetraVersionNumber Convert(this Schemas.JaltetraVersionNumber jaltetraVersionNumber)
+        public static JaltetraVersionNumber Convert(this Schemas.BlpVersionNumber jaltetraVersionNumber)
         {
             JaltetraVersionNumber convertedJaltetraVersionNumber = new JaltetraVersionNumber();
             convertedJaltetraVersionNumber.Build = jaltetraVersionNumber.Build;
@@ -372,9 +372,9 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         /// </summary>
         /// <param name="jaltetraFileVersion">The JALTETRA file version.</param>
         /// <returns></returns>
-        public static Schemas.JaltetraFileVersion Convert(this JaltetraFileVersion jaltetraFileVersion)
+        public static Schemas.BlpFileVersion Convert(this JaltetraFileVersion jaltetraFileVersion)
         {
-            Schemas.JaltetraFileVersion convertedJaltetraFileVersion = new Schemas.JaltetraFileVersion();
+            Schemas.BlpFileVersion convertedJaltetraFileVersion = new Schemas.BlpFileVersion();
             convertedJaltetraFileVersion.File = Convert(jaltetraFileVersion.File);
             convertedJaltetraFileVersion.Version = Convert((JaltetraVersionInfo)jaltetraFileVersion.Version);
             return convertedJaltetraFileVersion;
@@ -385,7 +385,7 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         /// </summary>
         /// <param name="jaltetraFileVersion">The JALTETRA file version.</param>
         /// <returns></returns>
-        public static JaltetraFileVersion Convert(this Schemas.JaltetraFileVersion jaltetraFileVersion)
+        public static JaltetraFileVersion Convert(this Schemas.BlpFileVersion jaltetraFileVersion)
         {
             JaltetraFileVersion convertedJaltetraFileVersion = new JaltetraFileVersion(Convert(jaltetraFileVersion.Version), Convert(jaltetraFileVersion.File));
             return convertedJaltetraFileVersion;
@@ -395,9 +395,9 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         /// </summary>
         /// <param name="jaltetraApplication">The JALTETRA application.</param>
         /// <returns></returns>
-        public static Schemas.JaltetraApplication Convert(this JaltetraApplication jaltetraApplication)
+        public static Schemas.BlpApplication Convert(this JaltetraApplication jaltetraApplication)
         {
-            Schemas.JaltetraApplication convertedJaltetraApplication = new Schemas.JaltetraApplication();
+            Schemas.BlpApplication convertedJaltetraApplication = new Schemas.BlpApplication();
             convertedJaltetraApplication.AppId = jaltetraApplication.AppId;
             convertedJaltetraApplication.AppLaunchMode = jaltetraApplication.AppLaunchMode.ToString();
             convertedJaltetraApplication.AppType = jaltetraApplication.AppType.ToString();
@@ -424,7 +424,7 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         /// </summary>
         /// <param name="jaltetraApplication">The JALTETRA application.</param>
         /// <returns></returns>
-        public static JaltetraApplication Convert(this Schemas.JaltetraApplication jaltetraApplication)
+        public static JaltetraApplication Convert(this Schemas.BlpApplication jaltetraApplication)
         {
             JaltetraApplication convertedJaltetraApplication = new JaltetraApplication();
             convertedJaltetraApplication.AppId = jaltetraApplication.AppId;
@@ -452,9 +452,9 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         /// </summary>
         /// <param name="jaltetraVersion">The JALTETRA version.</param>
         /// <returns></returns>
-        public static Schemas.JaltetraVersion Convert(this JaltetraVersion jaltetraVersion)
+        public static Schemas.BlpVersion Convert(this JaltetraVersion jaltetraVersion)
         {
-            Schemas.JaltetraVersion convertedJaltetraVersion = new Schemas.JaltetraVersion();
+            Schemas.BlpVersion convertedJaltetraVersion = new Schemas.BlpVersion();
             convertedJaltetraVersion.AppId = jaltetraVersion.AppId;
             convertedJaltetraVersion.BlackListFlag = jaltetraVersion.BlackListFlag;
             convertedJaltetraVersion.Comment = jaltetraVersion.Comment;
@@ -498,7 +498,7 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         /// </summary>
         /// <param name="jaltetraVersion">The JALTETRA version.</param>
         /// <returns></returns>
-        public static JaltetraVersion Convert(this Schemas.JaltetraVersion jaltetraVersion)
+        public static JaltetraVersion Convert(this Schemas.BlpVersion jaltetraVersion)
         {
             JaltetraVersion convertedJaltetraVersion = new JaltetraVersion();
             convertedJaltetraVersion.AppId = jaltetraVersion.AppId;
@@ -622,7 +622,7 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         public static Schemas.GlobalDomainAssemblies Convert(this GlobalDomainAssemblies globDomainAssmb)
         {
             Schemas.GlobalDomainAssemblies convertedGlobalAssmbs = new Schemas.GlobalDomainAssemblies();
-            convertedGlobalAssmbs.Files = new List<Schemas.JaltetraFile>();
+            convertedGlobalAssmbs.Files = new List<Schemas.BlpFile>();
             if (globDomainAssmb.Files != null)
             {
                 foreach (var file in globDomainAssmb.Files)
@@ -675,9 +675,9 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         /// </summary>
         /// <param name="jaltetraAppVersions">The JALTETRA application versions.</param>
         /// <returns></returns>
-        public static Schemas.JaltetraAppVersions Convert(this JaltetraAppVersions jaltetraAppVersions)
+        public static Schemas.BlpAppVersions Convert(this JaltetraAppVersions jaltetraAppVersions)
         {
-            Schemas.JaltetraAppVersions convertedJaltetraAppVers = new Schemas.JaltetraAppVersions();
+            Schemas.BlpAppVersions convertedJaltetraAppVers = new Schemas.BlpAppVersions();
             if (jaltetraAppVersions.Application != null)
             {
                 convertedJaltetraAppVers.Application = jaltetraAppVersions.Application.Convert();
@@ -685,7 +685,7 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
             if (jaltetraAppVersions.Versions != null)
             {
                 convertedJaltetraAppVers.Versions =
-                          new List<Schemas.JaltetraVersion>(
+                          new List<Schemas.BlpVersion>(
                               jaltetraAppVersions.Versions.Select(v => v.Convert())
                           );
             }
