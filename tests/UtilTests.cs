@@ -46,8 +46,7 @@ namespace PrideMex.ApplicationRepository.Tests
         [Fact]
         public void ConfigSettings_ReadsAppSettingsWithDefaultsForAbsentKeys()
         {
-            ConfigSettings.Initialize(ScRunMode.Default);
-
+            // read once, on first use, as the program does at its start
             Assert.Equal(7, ConfigSettings.Instance.UpdatesInterval);
             Assert.Equal(2, ConfigSettings.Instance.MostUsedVersionsToKeep);
             Assert.True(ConfigSettings.Instance.EnableUpdates);

@@ -312,7 +312,7 @@ namespace PrideMex.ApplicationRepository
         internal IAsyncResult BeginRequestApplication(AppRequest param, AsyncCallback callback, object state, Func<InstallationProgressWrapper> installationProgressFactory)
         {
             Logger.WriteLine(LoggingLevel.Verbose, "ApplicationRepository.BeginRequestApplication");
-            InstallAppAsyncResult result = new InstallAppAsyncResult(callback, state);
+            AsyncResultWrapper result = new AsyncResultWrapper(callback, state, null);
 
             ThreadPool.QueueUserWorkItem(RequestApplicationHelper, new InstallAppParams(result, param, installationProgressFactory));
             return result;
@@ -362,7 +362,7 @@ namespace PrideMex.ApplicationRepository
 
         public ApplicationDescription EndRequestApplication(IAsyncResult asyncResult)
         {
-            InstallAppAsyncResult requestApplicationAsyncResult = (InstallAppAsyncResult) asyncResult;
+            AsyncResultWrapper requestApplicationAsyncResult = (AsyncResultWrapper) asyncResult;
             InternalAppDescription appDescription = requestApplicationAsyncResult.EndInvoke();
             
             if (!appDescription.IsFullyInstalled && appDescription.InstallMode != InstallMode.OneClickPlus)

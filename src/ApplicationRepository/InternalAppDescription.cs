@@ -68,7 +68,7 @@ namespace PrideMex.ApplicationRepository
                   {
                      if (!file.FullTrustFlag)
                      {
-                        relativePath = Path.Combine(file.TrustLevel.GetPrefixSafePac(), relativePath);
+                        relativePath = Path.Combine(((TrustLevel)file.TrustLevel).GetPrefixSafePac(), relativePath);
                      }
                      else
                      {

@@ -260,6 +260,7 @@ namespace PrideMex.ApplicationRepository
         internal const string LATEST_INSTALLED = "LatestInstalled";
         internal const string LATEST_TARGETED = "LatestTargeted";
         internal const string SPECIFIC = "Specific";
+        internal const int APP_VERSION_ONLY = -1; // no redirect policy version: any rpv of that version
 
         private const int CONNECTIVITY_EXCEPTION_SEARCH_DEPTH = 6;
 

@@ -1040,7 +1040,7 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
         private void AsyncCallback(IAsyncResult ar)
         {
             var asyncCallbackData = (AsynchCallbackData)ar.AsyncState;
-            InstallAppAsyncResult installAppAsyncRes = (InstallAppAsyncResult)ar;
+            AsyncResultWrapper installAppAsyncRes = (AsyncResultWrapper)ar;
 
             AppRepResponseWrapper responseWrapper = new AppRepResponseWrapper
             {

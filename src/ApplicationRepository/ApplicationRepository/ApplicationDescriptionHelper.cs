@@ -158,7 +158,7 @@ namespace PrideMex.ApplicationRepository
 
                     if ( !File.Exists( localPath ) ) 
                     {
-                        deployMgr.DemandFilePath( application, file ); // cache missed the application config file, so demand it
+                        deployMgr.DemandFilePath( application, file, false ); // cache missed the application config file, so demand it
                     }
 
                     if ( File.Exists( localPath ) )

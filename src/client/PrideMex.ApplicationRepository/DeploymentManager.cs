@@ -17,6 +17,7 @@ using PrideMex.Util;
 using PrideMex.Util.AssemblyBinding;
 using PrideMex.Util.Deployment;
 using Helpers = PrideMex.Util.Helpers;
+using Deployment = PrideMex.Util.Deployment;
 
 namespace PrideMex.ApplicationRepository
 {
@@ -743,7 +744,7 @@ namespace PrideMex.ApplicationRepository
                             }
                             try
                             {
-                                if( !fileStore.ContainsValid( ApplicationDirectory.GetLocalPath( versionInfo ) , file , keepAlive: true ) )
+                                if( !fileStore.ContainsValid( ApplicationDirectory.GetLocalPath( versionInfo ) , file , checkHash: true ) )
                                 {
                                     _appDb.MarkNotInstalled(versionInfo.Id, versionInfo.RpvId);
                                     Logger.WriteLine(LoggingLevel.LogWarning, "Marking application version not installed due to failed integrity check: ({0}:{1};r{2})", versionInfo.AppId, versionInfo.Id, versionInfo.RpvId);

@@ -44,7 +44,7 @@ namespace PrideMex.ApplicationRepository
 			throw new ArgumentNullException("version", "AppId is " + appId);
 		}
 		string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
-		if (trustLevel == TrustLevel.FULL_TRUST || ConfigSettings.Instance.IsNORNENIACitrixEnvironment)
+		if (trustLevel == TrustLevel.FullTrust || ConfigSettings.Instance.IsNORNENIACitrixEnvironment)
 		{
 			baseDirectory = Path.Combine(baseDirectory, Helpers.PrefixApplications);
 		}

@@ -1,0 +1,59 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using PrideMex.Util;
+
+namespace PrideMex.ApplicationRepository
+{
+    /// <summary>
+    /// The gateway's commands on the installed applications (<c>&lt;appsDir&gt;/&lt;appId&gt;/&lt;version&gt;</c>):
+    /// list them, take their inventory, delete a version. Lists go to the log.
+    /// </summary>
+    internal static class GatewayTasks
+    {
+        public static void SendApplicationList(string appsDir)
+        {
+            IDictionary entry = new ListDictionary();
+            entry["Command"] = "sendapplist";
+            foreach (string appDir in ApplicationDirectories(appsDir))
+            {
+                entry[Path.GetFileName(appDir)] = string.Join(",", Directory.GetDirectories(appDir).Select(Path.GetFileName));
+            }
+            Logger.WriteLine(LoggingLevel.Info, entry);
+        }
+
+        public static void SendApplicationsInventory(string appsDir)
+        {
+            IDictionary entry = new ListDictionary();
+            entry["Command"] = "sendinventory";
+            foreach (string versionDir in ApplicationDirectories(appsDir).SelectMany(Directory.GetDirectories))
+            {
+                string version = Path.GetFileName(Path.GetDirectoryName(versionDir)) + "/" + Path.GetFileName(versionDir);
+                entry[version] = string.Join(",", Directory.GetFiles(versionDir, "*", SearchOption.AllDirectories)
+                    .Select(file => file.Substring(versionDir.Length + 1) + "=" + new FileInfo(file).Length));
+            }
+            Logger.WriteLine(LoggingLevel.Info, entry);
+        }
+
+        public static void DeleteApplicationVersion(string appsDir, string appId, string version)
+        {
+            string versionDir = Path.Combine(Path.Combine(appsDir, appId), version);
+            if (Directory.Exists(versionDir))
+            {
+                Directory.Delete(versionDir, true);
+            }
+            Logger.WriteLine(LoggingLevel.Info, "Gateway deleted {0}", versionDir);
+        }
+
+        private static IEnumerable<string> ApplicationDirectories(string appsDir)
+        {
+            Guid id;
+            return Directory.Exists(appsDir)
+                ? Directory.GetDirectories(appsDir).Where(dir => Guid.TryParse(Path.GetFileName(dir), out id))
+                : Enumerable.Empty<string>();
+        }
+    }
+}
