@@ -107,6 +107,17 @@ namespace PrideMex.ApplicationRepository.Tests
             get { lock (Log) return Log.ToString(); }
         }
 
+        /// <summary>Whether the program's log shows the text within the time given (its stderr is read as it comes).</summary>
+        public bool WaitForLog(string text, int seconds = 20)
+        {
+            Stopwatch wait = Stopwatch.StartNew();
+            while (!LogText.Contains(text) && wait.Elapsed < TimeSpan.FromSeconds(seconds))
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+            return LogText.Contains(text);
+        }
+
         /// <summary>Asks the program to stop, as Ctrl-C does; its exit code.</summary>
         public int Stop()
         {

@@ -13,7 +13,7 @@ namespace PrideMex.ApplicationRepository.Tests
             using (var service = new ServiceFixture())
             {
                 Assert.True(File.Exists(Path.Combine(service.ProgramDir, "Applications", "AppInfo.db")));
-                Assert.Contains("pipe name:{A1D8E5E2-77F7-48E8-A976-205965B8396D}_" + service.Program.Id, service.LogText);
+                Assert.True(service.WaitForLog("pipe name:{A1D8E5E2-77F7-48E8-A976-205965B8396D}_" + service.Program.Id));
                 Response response = service.Invoke(r => r.GetUUID = new GetUUIDRequest());
                 Assert.Equal(Response.SelectionId.GetUUID, (Response.SelectionId)response.selectionId());
 
