@@ -10,6 +10,7 @@ using System.Xml.Linq;
 using PrideMex.ApplicationRepository.Schemas;
 using PrideMex.ApplicationRepository.Service.Messaging;
 using PrideMex.Stubs;
+using PrideMex.Util;
 using Talrotro.Messaging;
 
 namespace PrideMex.ApplicationRepository.Tests
@@ -25,6 +26,7 @@ namespace PrideMex.ApplicationRepository.Tests
 
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "apprepo-" + Guid.NewGuid().ToString("N"));
         public readonly DeploymentServer Server;
+        public readonly int Port;
         public readonly Process Program;
         public readonly StringBuilder Log = new StringBuilder();
         public readonly BlockingCollection<Request> OneWay = new BlockingCollection<Request>();
@@ -33,6 +35,8 @@ namespace PrideMex.ApplicationRepository.Tests
 
         public ServiceFixture()
         {
+            // Settings are read before the stand-in serves a SOAP call in this process: Mono's System.Web swaps the configuration system then.
+            GC.KeepAlive(ConfigSettings.Instance);
             string catalog = Path.Combine(Dir, "catalog");
             Write(catalog, "Hello/app.xml", "<Application AppId='" + HelloId + "' Name='Hello' MainAssembly='Hello.dll' MainClass='Hello.Program' Entitled='true' />");
             Write(catalog, "Hello/1.0.0.0/Hello.dll", "Hello 1.0.0.0");
@@ -41,7 +45,7 @@ namespace PrideMex.ApplicationRepository.Tests
             Write(catalog, "Secret/app.xml", "<Application AppId='" + SecretId + "' Name='Secret' MainAssembly='Secret.dll' />");
             Write(catalog, "Secret/1.0.0.0/Secret.dll", "Secret 1.0.0.0");
 
-            int port = FreePort();
+            int port = Port = FreePort();
             Server = new DeploymentServer(catalog, port, Path.Combine(Dir, "server.log"));
             Server.Start();
 
@@ -66,7 +70,7 @@ namespace PrideMex.ApplicationRepository.Tests
             Program.BeginOutputReadLine();
 
             Stopwatch wait = Stopwatch.StartNew();
-            while (!File.Exists(PipeSocket) && wait.Elapsed < TimeSpan.FromSeconds(60) && !Program.HasExited)
+            while ((!File.Exists(PipeSocket) || !LogText.Contains("pipe name:")) && wait.Elapsed < TimeSpan.FromSeconds(60) && !Program.HasExited)
             {
                 System.Threading.Thread.Sleep(100);
             }

@@ -207,7 +207,7 @@ namespace PrideMex.ApplicationRepository
 
         public static TargetedVersion? ParseFirst(string s)
         {
-            return new TargetedVersions(s).FirstOrDefault();
+            return new TargetedVersions(s).Cast<TargetedVersion?>().FirstOrDefault();
         }
 
         private static Version TryReadVersion(string s, ref int index)

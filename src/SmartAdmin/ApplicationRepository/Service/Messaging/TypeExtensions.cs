@@ -515,7 +515,7 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
             {
                 convertedJaltetraVersion.MaxClientVersion = Convert(jaltetraVersion.MaxClientVersion);
             }
-            if (jaltetraVersion.Metadata != null)
+            if (jaltetraVersion.Metadata != null && jaltetraVersion.Metadata.Id != "")
             {
                 convertedJaltetraVersion.Metadata = Convert(jaltetraVersion.Metadata);
             }
