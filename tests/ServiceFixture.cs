@@ -17,21 +17,28 @@ namespace PrideMex.ApplicationRepository.Tests
     // The program as a user runs it: a copy of its build in a fresh folder, started with mono, its WebServiceRoot setting
     // pointing at the deployment stand-in (started here on a free loopback port, with a catalogue made here), and a
     // client connection on the service's pipe that also collects the one-way requests the service pushes back.
-    public sealed class ServiceFixture : IServiceEndPointEventListener, IDisposable
+    public class ServiceFixture : IServiceEndPointEventListener, IDisposable
     {
         public const string HelloId = "0b7c2f4e-5d1a-4c3e-9f60-3a2b1c0d9e81";
         public const string SecretId = "7e3d9a10-2b64-4f8c-a1d5-6c0e4b7f2a93";
         private const string PipePrefix = "{A1D8E5E2-77F7-48E8-A976-205965B8396D}_";
 
-        public readonly string Dir = Path.Combine(Path.GetTempPath(), "apprepo-" + Guid.NewGuid().ToString("N"));
+        // not under the temp folder: the program disables its disk cleanup when it runs from there
+        public readonly string Dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "apprepo-" + Guid.NewGuid().ToString("N"));
         public readonly DeploymentServer Server;
-        public readonly Process Program;
+        public readonly int Port;
+        public Process Program { get; private set; }
         public readonly StringBuilder Log = new StringBuilder();
         public readonly BlockingCollection<Request> OneWay = new BlockingCollection<Request>();
         private Connection _connection;
         private IServiceEndPoint _endPoint;
 
-        public ServiceFixture()
+        public ServiceFixture() : this(null, null)
+        {
+        }
+
+        /// <summary>A program whose catalogue gets more from <paramref name="addToCatalog"/> and whose settings get <paramref name="appSettings"/> (key, value, ...).</summary>
+        protected ServiceFixture(Action<string> addToCatalog, params string[] appSettings)
         {
             string catalog = Path.Combine(Dir, "catalog");
             Write(catalog, "Hello/app.xml", "<Application AppId='" + HelloId + "' Name='Hello' MainAssembly='Hello.dll' MainClass='Hello.Program' Entitled='true' />");
@@ -40,8 +47,9 @@ namespace PrideMex.ApplicationRepository.Tests
             Write(catalog, "Hello/2.0.0.0/data/greeting.txt", "Good day");
             Write(catalog, "Secret/app.xml", "<Application AppId='" + SecretId + "' Name='Secret' MainAssembly='Secret.dll' />");
             Write(catalog, "Secret/1.0.0.0/Secret.dll", "Secret 1.0.0.0");
+            addToCatalog?.Invoke(catalog);
 
-            int port = FreePort();
+            int port = Port = FreePort();
             Server = new DeploymentServer(catalog, port, Path.Combine(Dir, "server.log"));
             Server.Start();
 
@@ -55,11 +63,19 @@ namespace PrideMex.ApplicationRepository.Tests
             string config = Path.Combine(program, "PrideMex.ApplicationRepository.exe.config");
             XDocument settings = XDocument.Load(config);
             settings.Descendants("add").Single(a => (string)a.Attribute("key") == "WebServiceRoot").SetAttributeValue("value", "http://127.0.0.1:" + port + "/");
+            for (int i = 0; appSettings != null && i < appSettings.Length; i += 2)
+            {
+                settings.Descendants("add").Single(a => (string)a.Attribute("key") == appSettings[i]).SetAttributeValue("value", appSettings[i + 1]);
+            }
             settings.Save(config);
+            StartProgram();
+        }
 
+        private void StartProgram()
+        {
             Program = Process.Start(new ProcessStartInfo("mono", "PrideMex.ApplicationRepository.exe")
             {
-                WorkingDirectory = program, UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true
+                WorkingDirectory = ProgramDir, UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true
             });
             Program.ErrorDataReceived += (s, e) => { lock (Log) Log.AppendLine(e.Data); };
             Program.BeginErrorReadLine();
@@ -71,6 +87,13 @@ namespace PrideMex.ApplicationRepository.Tests
                 System.Threading.Thread.Sleep(100);
             }
             Connect();
+        }
+
+        /// <summary>Stops the program and starts it again in its folder.</summary>
+        public void Restart()
+        {
+            Stop();
+            StartProgram();
         }
 
         public string ProgramDir { get { return Path.Combine(Dir, "program"); } }
@@ -142,7 +165,7 @@ namespace PrideMex.ApplicationRepository.Tests
         {
         }
 
-        private static void Write(string root, string relativePath, string content)
+        protected static void Write(string root, string relativePath, string content)
         {
             string path = Path.Combine(root, relativePath);
             Directory.CreateDirectory(Path.GetDirectoryName(path));

@@ -56,7 +56,7 @@ namespace PrideMex.ApplicationRepository.Tests
 
             Assert.Equal("Hello", applications.Single().ProgId);
             Assert.Equal(new[] { "2.0.0.0", "1.0.0.0" }, versions.Select(v => v.Version.ToString()));
-            Assert.Equal("2.0.0.0,n1.0.0.0", _service.GetAllowedVersionNumbers("Hello"));
+            Assert.Equal("2.0.0.0;r0,n1.0.0.0;r0", _service.GetAllowedVersionNumbers("Hello"));
             JaltetraFile file = _service.GetVersionManifestWithRedirectPolicy(versions[0].Id, 0).Manifest.Files.Single();
             Assert.Equal(HelloTwo.Length, file.Length);
             Assert.Equal(SHA1.Create().ComputeHash(HelloTwo), file.Hash);

@@ -50,8 +50,9 @@ namespace PrideMex.ApplicationRepository
                 _sortedConsideredVersions = new SortedList<TargetedVersion, ConsideredVersionInfo>(
                     new DescendingOrderVersionComparer());
                 CanRequestFromServer = true;
+                _forced = db.FindForcedVersion(progId);
 
-                if (_app == null)
+                if (_app == null && vso.IsLatestInstalled)
                 {
                     return;
                 }
@@ -109,8 +110,6 @@ namespace PrideMex.ApplicationRepository
                         versionInfo.BundledVersion = existingBundle;
                     }
                 }
-
-                _forced = db.FindForcedVersion(progId);
             }
 
             public bool CanRequestFromServer { get; set; }
@@ -148,7 +147,7 @@ namespace PrideMex.ApplicationRepository
 
             private bool MayNeedToBeInstalled(TargetedVersion version)
             {
-                JaltetraVersion bpd = _db.FindVersion(_app.AppId, version.Version);
+                JaltetraVersion bpd = _app == null ? null : _db.FindVersion(_app.AppId, version.Version);
                 return bpd == null || !_db.IsInstalled(bpd.Id, version.RpvId) || (version.SecurityPolicyHashToken != null && _db.GetSecurityPolicy(version.SecurityPolicyHashToken) == null);
             }
 
@@ -260,7 +259,7 @@ namespace PrideMex.ApplicationRepository
         internal const string LATEST_INSTALLED = "LatestInstalled";
         internal const string LATEST_TARGETED = "LatestTargeted";
         internal const string SPECIFIC = "Specific";
-        internal const int APP_VERSION_ONLY = -1; // no redirect policy version: any rpv of that version
+        internal const int APP_VERSION_ONLY = 0; // the version itself, under no redirect policy version
 
         private const int CONNECTIVITY_EXCEPTION_SEARCH_DEPTH = 6;
 

@@ -18,6 +18,7 @@ namespace PrideMex.Stubs
         public JaltetraApplication Application;
         public bool Entitled;
         public string[] Prohibited;
+        public int ChunkDelay; // milliseconds between 4 KB chunks of a file download (0: all at once)
         public List<CatalogVersion> Versions; // newest first
 
         public bool IsProhibited(CatalogVersion version)
@@ -41,7 +42,7 @@ namespace PrideMex.Stubs
 
     /// <summary>
     /// app.xml: &lt;Application AppId="guid" Name="..." MainAssembly="Hello.dll" MainClass="Hello.Program"
-    /// TrustLevel="FullTrust" Entitled="true" Prohibited="1.0.0.0,..." /&gt;. A file &lt;a.b.c.d&gt;.metadata.xml
+    /// TrustLevel="FullTrust" Entitled="true" Prohibited="1.0.0.0,..." ChunkDelay="ms" /&gt;. A file &lt;a.b.c.d&gt;.metadata.xml
     /// beside a version folder is that version's metadata file.
     /// </summary>
     internal class Catalog
@@ -94,6 +95,7 @@ namespace PrideMex.Stubs
                 },
                 Entitled = (bool?)xml.Attribute("Entitled") ?? false,
                 Prohibited = ((string)xml.Attribute("Prohibited") ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries),
+                ChunkDelay = (int?)xml.Attribute("ChunkDelay") ?? 0,
                 Versions = new List<CatalogVersion>()
             };
             var trustLevel = (TrustLevel)Enum.Parse(typeof(TrustLevel), (string)xml.Attribute("TrustLevel") ?? "FullTrust");
@@ -120,7 +122,7 @@ namespace PrideMex.Stubs
                 string metadata = versionDir + ".metadata.xml";
                 if (File.Exists(metadata))
                 {
-                    version.Version.Metadata = DescribeFile(version, metadata, "$metadata", trustLevel);
+                    version.Version.Metadata = DescribeFile(version, metadata, "", trustLevel); // no path: the client keeps it as MetaData/<id>.xml
                 }
                 version.Manifest = new VersionManifest
                 {

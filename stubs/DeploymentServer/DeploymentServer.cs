@@ -140,7 +140,11 @@ namespace PrideMex.Stubs
             }
             response.ContentType = "application/octet-stream";
             response.ContentLength64 = content.Length - first;
-            response.OutputStream.Write(content, (int)first, (int)(content.Length - first));
+            for (int offset = (int)first; offset < content.Length; offset += 4096)
+            {
+                response.OutputStream.Write(content, offset, Math.Min(4096, content.Length - offset));
+                Thread.Sleep(version.Owner.ChunkDelay);
+            }
             response.OutputStream.Close();
         }
 

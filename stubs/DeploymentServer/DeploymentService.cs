@@ -134,7 +134,8 @@ namespace PrideMex.Stubs
         }
 
         /// <summary>
-        /// The versions newest first, the prohibited ones with the prefix n: "2.0.0.0,n1.0.0.0".
+        /// The versions newest first with their redirect policy version (the client's version selection needs it),
+        /// the prohibited ones with the prefix n: "2.0.0.0;r0,n1.0.0.0;r0".
         /// </summary>
         public string GetAllowedVersionNumbers(string progId)
         {
@@ -143,7 +144,7 @@ namespace PrideMex.Stubs
             {
                 return "";
             }
-            return string.Join(",", app.Versions.Select(v => (app.IsProhibited(v) ? "n" : "") + v.Version.Version));
+            return string.Join(",", app.Versions.Select(v => (app.IsProhibited(v) ? "n" : "") + v.Version.Version + ";r" + v.Version.RpvId));
         }
 
         private static VersionInfoWithPolicies VersionInfo(CatalogVersion version)

@@ -247,6 +247,7 @@ namespace PrideMex.ApplicationDatabase
                     }
                 }
 
+                command.Reset(); // a statement that failed (e.g. a foreign key) refuses new bindings until reset
                 for (int i = 0; i < args.Length; ++i)
                 {
                     command.Parameters[i].Value = args[i];

@@ -1185,6 +1185,7 @@ namespace PrideMex.ApplicationRepository
                         pendingInstallInfo.Progress.FireAppOnProgressStart = false;
                         if( !InstallApplication(pendingInstallInfo, null, DownloadPriority.OnDemand))
                         {
+                            FireApplicationInstallError( pendingInstallInfo.Progress );
                             pendingInstallInfo.Progress = IgnoreProgress.Instance;
                             AddBackgroundInstall( pendingInstallInfo );
 
