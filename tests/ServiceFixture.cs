@@ -18,25 +18,29 @@ namespace PrideMex.ApplicationRepository.Tests
     // The program as a user runs it: a copy of its build in a fresh folder, started with mono, its WebServiceRoot setting
     // pointing at the deployment stand-in (started here on a free loopback port, with a catalogue made here), and a
     // client connection on the service's pipe that also collects the one-way requests the service pushes back.
-    public sealed class ServiceFixture : IServiceEndPointEventListener, IDisposable
+    public class ServiceFixture : IServiceEndPointEventListener, IDisposable
     {
         public const string HelloId = "0b7c2f4e-5d1a-4c3e-9f60-3a2b1c0d9e81";
         public const string SecretId = "7e3d9a10-2b64-4f8c-a1d5-6c0e4b7f2a93";
         private const string PipePrefix = "{A1D8E5E2-77F7-48E8-A976-205965B8396D}_";
 
-        public readonly string Dir = Path.Combine(Path.GetTempPath(), "apprepo-" + Guid.NewGuid().ToString("N"));
+        // not under the temp folder: the program disables its disk cleanup when it runs from there
+        public readonly string Dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "apprepo-" + Guid.NewGuid().ToString("N"));
         public readonly DeploymentServer Server;
         public readonly int Port;
-        public readonly Process Program;
+        public Process Program { get; private set; }
         public readonly StringBuilder Log = new StringBuilder();
         public readonly BlockingCollection<Request> OneWay = new BlockingCollection<Request>();
         private Connection _connection;
         private IServiceEndPoint _endPoint;
 
-        public ServiceFixture()
+        public ServiceFixture() : this(null, null)
         {
-            // Settings are read before the stand-in serves a SOAP call in this process: Mono's System.Web swaps the configuration system then.
-            GC.KeepAlive(ConfigSettings.Instance);
+        }
+
+        /// <summary>A program whose catalogue gets more from <paramref name="addToCatalog"/> and whose settings get <paramref name="appSettings"/> (key, value, ...).</summary>
+        protected ServiceFixture(Action<string> addToCatalog, params string[] appSettings)
+        {
             string catalog = Path.Combine(Dir, "catalog");
             Write(catalog, "Hello/app.xml", "<Application AppId='" + HelloId + "' Name='Hello' MainAssembly='Hello.dll' MainClass='Hello.Program' Entitled='true' />");
             Write(catalog, "Hello/1.0.0.0/Hello.dll", "Hello 1.0.0.0");
@@ -44,6 +48,7 @@ namespace PrideMex.ApplicationRepository.Tests
             Write(catalog, "Hello/2.0.0.0/data/greeting.txt", "Good day");
             Write(catalog, "Secret/app.xml", "<Application AppId='" + SecretId + "' Name='Secret' MainAssembly='Secret.dll' />");
             Write(catalog, "Secret/1.0.0.0/Secret.dll", "Secret 1.0.0.0");
+            addToCatalog?.Invoke(catalog);
 
             int port = Port = FreePort();
             Server = new DeploymentServer(catalog, port, Path.Combine(Dir, "server.log"));
@@ -59,11 +64,19 @@ namespace PrideMex.ApplicationRepository.Tests
             string config = Path.Combine(program, "PrideMex.ApplicationRepository.exe.config");
             XDocument settings = XDocument.Load(config);
             settings.Descendants("add").Single(a => (string)a.Attribute("key") == "WebServiceRoot").SetAttributeValue("value", "http://127.0.0.1:" + port + "/");
+            for (int i = 0; appSettings != null && i < appSettings.Length; i += 2)
+            {
+                settings.Descendants("add").Single(a => (string)a.Attribute("key") == appSettings[i]).SetAttributeValue("value", appSettings[i + 1]);
+            }
             settings.Save(config);
+            StartProgram();
+        }
 
+        private void StartProgram()
+        {
             Program = Process.Start(new ProcessStartInfo("mono", "PrideMex.ApplicationRepository.exe")
             {
-                WorkingDirectory = program, UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true
+                WorkingDirectory = ProgramDir, UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true
             });
             Program.ErrorDataReceived += (s, e) => { lock (Log) Log.AppendLine(e.Data); };
             Program.BeginErrorReadLine();
@@ -75,6 +88,13 @@ namespace PrideMex.ApplicationRepository.Tests
                 System.Threading.Thread.Sleep(100);
             }
             Connect();
+        }
+
+        /// <summary>Stops the program and starts it again in its folder.</summary>
+        public void Restart()
+        {
+            Stop();
+            StartProgram();
         }
 
         public string ProgramDir { get { return Path.Combine(Dir, "program"); } }
@@ -136,6 +156,7 @@ namespace PrideMex.ApplicationRepository.Tests
                 if (!Program.WaitForExit(30000))
                 {
                     Program.Kill();
+                    Program.WaitForExit();
                 }
             }
             return Program.ExitCode;
@@ -157,7 +178,7 @@ namespace PrideMex.ApplicationRepository.Tests
         {
         }
 
-        private static void Write(string root, string relativePath, string content)
+        protected static void Write(string root, string relativePath, string content)
         {
             string path = Path.Combine(root, relativePath);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
@@ -172,5 +193,24 @@ namespace PrideMex.ApplicationRepository.Tests
             listener.Stop();
             return port;
         }
+    }
+
+    // The settings are read once, when the tests' assembly loads, as the program reads them at its start: once a web-service
+    // client or server of System.Web.Services is made in a process, Mono's System.Web swaps the configuration system.
+    internal static class TestProcess
+    {
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void ReadSettingsFirst()
+        {
+            GC.KeepAlive(ConfigSettings.Instance);
+        }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }
