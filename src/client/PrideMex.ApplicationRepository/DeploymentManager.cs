@@ -1907,7 +1907,7 @@ namespace PrideMex.ApplicationRepository
 
                 var url = new Uri( WebServiceUrl.Root );
                 ServicePoint svcPoint = ServicePointManager.FindServicePoint(url);
-                svcPoint.MaxIdleTime = 0;
+                svcPoint.MaxIdleTime = 100; // at 0 Mono's connection scheduler spins a core for good; 100 ms closes idle connections as promptly
             }
             catch( Exception e )
             {

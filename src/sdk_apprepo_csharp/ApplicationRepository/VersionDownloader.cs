@@ -82,7 +82,7 @@ namespace PrideMex.ApplicationRepository
         {
             ServicePoint servicePoint = ServicePointManager.FindServicePoint(uri);
             // Force immediate closure of existing idle connections.
-            servicePoint.MaxIdleTime = 0;
+            servicePoint.MaxIdleTime = 100; // at 0 Mono's connection scheduler spins a core for good
         }
 
         private bool DownloadFiles(DownloadContext context)
