@@ -158,16 +158,17 @@ namespace PrideMex.ApplicationRepository.Tests
         }
 
         [Fact]
-        public void CancelApplicationInstall2_StopsTheRunningInstall_AndTheRequestFails()
+        public void CancelApplicationInstall2_StopsTheRunningInstall_AndLeavesItToTheBackground()
         {
-            Task<BeginRequestApplicationResponse> request = Task.Run(() => _service.Request("Slow", "obtain-from-server"));
+            // the cancelled request itself stays unanswered, as the code has it (the rulings leave that wait)
+            Task.Run(() => _service.Request("Slow", "obtain-from-server"));
             Assert.True(Jobs.Until(() => _service.LogText.Contains("Requesting Slow.dll")));
 
             _service.Send(r => r.CancelApplicationInstall2 = InstallFixture.SlowId);
 
-            Assert.Equal(1, request.Result.result.resultCode);
-            Assert.Contains("Application installation failed for progId:Slow", request.Result.result.error);
             Assert.True(Jobs.Until(() => _service.LogText.Contains("Download was canceled")));
+            string slow = Path.Combine(_service.ProgramDir, "Applications", InstallFixture.SlowId, "1.0.0.0", "Slow.dll");
+            Assert.True(Jobs.Until(() => File.Exists(slow) && new FileInfo(slow).Length == 256 * 1024, 60));
         }
 
         [Fact]

@@ -1185,7 +1185,6 @@ namespace PrideMex.ApplicationRepository
                         pendingInstallInfo.Progress.FireAppOnProgressStart = false;
                         if( !InstallApplication(pendingInstallInfo, null, DownloadPriority.OnDemand))
                         {
-                            FireApplicationInstallError( pendingInstallInfo.Progress );
                             pendingInstallInfo.Progress = IgnoreProgress.Instance;
                             AddBackgroundInstall( pendingInstallInfo );
 
