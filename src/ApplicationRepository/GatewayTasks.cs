@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
@@ -18,9 +17,9 @@ namespace PrideMex.ApplicationRepository
         {
             IDictionary entry = new ListDictionary();
             entry["Command"] = "sendapplist";
-            foreach (string appDir in ApplicationDirectories(appsDir))
+            foreach (var application in LocalVersionsDatabaseUpdater.GetLocalVersionInformation(appsDir))
             {
-                entry[Path.GetFileName(appDir)] = string.Join(",", Directory.GetDirectories(appDir).Select(Path.GetFileName));
+                entry[application.Key.ToString()] = string.Join(",", application.Value);
             }
             Logger.WriteLine(LoggingLevel.Info, entry);
         }
@@ -29,7 +28,9 @@ namespace PrideMex.ApplicationRepository
         {
             IDictionary entry = new ListDictionary();
             entry["Command"] = "sendinventory";
-            foreach (string versionDir in ApplicationDirectories(appsDir).SelectMany(Directory.GetDirectories))
+            Guid id;
+            foreach (string versionDir in Directory.GetDirectories(appsDir)
+                .Where(dir => Guid.TryParse(Path.GetFileName(dir), out id)).SelectMany(Directory.GetDirectories))
             {
                 string version = Path.GetFileName(Path.GetDirectoryName(versionDir)) + "/" + Path.GetFileName(versionDir);
                 entry[version] = string.Join(",", Directory.GetFiles(versionDir, "*", SearchOption.AllDirectories)
@@ -46,14 +47,6 @@ namespace PrideMex.ApplicationRepository
                 Directory.Delete(versionDir, true);
             }
             Logger.WriteLine(LoggingLevel.Info, "Gateway deleted {0}", versionDir);
-        }
-
-        private static IEnumerable<string> ApplicationDirectories(string appsDir)
-        {
-            Guid id;
-            return Directory.Exists(appsDir)
-                ? Directory.GetDirectories(appsDir).Where(dir => Guid.TryParse(Path.GetFileName(dir), out id))
-                : Enumerable.Empty<string>();
         }
     }
 }
