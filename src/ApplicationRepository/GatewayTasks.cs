@@ -42,10 +42,7 @@ namespace PrideMex.ApplicationRepository
         public static void DeleteApplicationVersion(string appsDir, string appId, string version)
         {
             string versionDir = Path.Combine(Path.Combine(appsDir, appId), version);
-            if (Directory.Exists(versionDir))
-            {
-                Directory.Delete(versionDir, true);
-            }
+            DirectoryFileHelpers.DirectoryDelete(versionDir);
             Logger.WriteLine(LoggingLevel.Info, "Gateway deleted {0}", versionDir);
         }
     }
