@@ -58,6 +58,10 @@ namespace PrideMex.ApplicationDatabase
                 BinaryGUID = true,
                 ReadOnly = !IsWritable
             }.ConnectionString);
+            _connection.StateChange += (sender, e) =>
+            {
+                if (e.CurrentState == ConnectionState.Open) SwitchOnForeignKeys(_connection);
+            };
 
             if (!IsWritable)
 
@@ -65,7 +69,6 @@ namespace PrideMex.ApplicationDatabase
                 try
                 {
                     _connection.Open();
-                    SwitchOnForeignKeys(_connection);
                 }
                 catch (Exception ex)
                 {
@@ -139,7 +142,6 @@ namespace PrideMex.ApplicationDatabase
                 try
                 {
                     _connection.Open();
-                    SwitchOnForeignKeys(_connection);
                     VerifySchema();
                     CheckForDatabaseCorruption();
 
@@ -164,7 +166,6 @@ namespace PrideMex.ApplicationDatabase
                         _logger(LoggingLevel.Normal, "Copied backup file {0} in place of the database file", backupPath);
 
                         _connection.Open();
-                        SwitchOnForeignKeys(_connection);
                         VerifySchema();
 
                         return;
@@ -178,7 +179,6 @@ namespace PrideMex.ApplicationDatabase
             }
 
             _connection.Open();
-            SwitchOnForeignKeys(_connection);
             CreateSchema();
         }
 
