@@ -107,6 +107,10 @@ namespace PrideMex.ApplicationRepository.Tests
                 string content;
                 Assert.True(contents.TryTake(out content, 5000));
                 Assert.Equal("hello", content);
+                string brokerInfo = other.QueryBrokerInfo().Properties["print"];
+                Assert.Contains("session:s topic:t owner:owner", brokerInfo);
+                Assert.Contains("    other" + Environment.NewLine, brokerInfo);
+                Assert.Contains("client:other topic://s/t", brokerInfo);
 
                 owner.Disconnect();
                 AdminEventType type;

@@ -74,6 +74,8 @@ namespace Talrotro.Messaging.EventBus
 
         public StringBuilder print(StringBuilder sb)
         {
+            foreach (Client c in d_clientsById.Values)
+                sb.AppendLine(String.Format("    {0}", c.ClientId));
             return sb;
         }
     }

@@ -118,6 +118,9 @@ namespace Talrotro.Messaging.EventBus
 
         public StringBuilder print(StringBuilder sb)
         {
+            foreach (var subscriptions in d_byClientId.Values)
+                foreach (var s in subscriptions.Values)
+                    sb.AppendLine(string.Format("    client:{0} topic:{1}", s.Client.ClientId, s.Topic.InternalTopicId));
             return sb;
         }
     }

@@ -76,6 +76,9 @@ namespace Talrotro.Messaging.EventBus
 
         public StringBuilder print(StringBuilder sb)
         {
+            foreach (var topics in d_sessions.Values)
+                foreach (var t in topics.Values)
+                    sb.AppendLine(string.Format("    session:{0} topic:{1} owner:{2}", t.SessionId, t.TopicId, t.Owner));
             return sb;
         }
     }
