@@ -272,8 +272,10 @@ namespace PrideMex.ApplicationRepository.Tests
             _service.Invoke(r => r.ReportHitAndSetLastAccessDate = new ReportHitAndSetLastAccessDateRequest { progId = "Hello", version = "2.0.0.0", launchTime = 5678, launchMethod = "test", now = accessed.AddDays(-1).ToOADate() });
             _service.Send(r => r.SetLastAccessDate = new SetLastAccessDateRequest { appId = ServiceFixture.HelloId, versionId = hello.VersionId, now = accessed.ToOADate() });
 
-            // the hourly timer's callback, sending what the program stored in the temp folder to this fixture's hits service
+            // the hourly timer's callback, sending what the program stored in its temp folder to this fixture's hits service
             AppEventHandler.Initialize();
+            typeof(AppEventHandler).GetField("_hitsReporter", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new HitEvents(Path.Combine(_service.TempDir, "Hits.db")));
+            typeof(AppEventHandler).GetField("_exceptionReporter", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new ExceptionEvents(Path.Combine(_service.TempDir, "Exceptions.db")));
             ((HitsService)typeof(AppEventHandler).GetField("_service", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Url =
                 "http://127.0.0.1:" + _service.Port + "/Deployment/HitsService_v_2008_07_16.asmx";
             Func<bool> uploaded = () => new[] { "Hit " + ServiceFixture.HelloId + " 2.0.0.0 1234 ", "Hit " + ServiceFixture.HelloId + " 2.0.0.0 5678 ",

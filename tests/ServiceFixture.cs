@@ -24,8 +24,8 @@ namespace PrideMex.ApplicationRepository.Tests
         public const string SecretId = "7e3d9a10-2b64-4f8c-a1d5-6c0e4b7f2a93";
         private const string PipePrefix = "{A1D8E5E2-77F7-48E8-A976-205965B8396D}_";
 
-        // not under the temp folder: the program disables its disk cleanup when it runs from there
-        public readonly string Dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "apprepo-" + Guid.NewGuid().ToString("N"));
+        // short: the pipe's socket lies in the program's temp folder below it
+        public readonly string Dir = Path.Combine(Path.GetTempPath(), "apprepo-" + Guid.NewGuid().ToString("N").Substring(0, 12));
         public readonly DeploymentServer Server;
         public readonly int Port;
         public Process Program { get; private set; }
@@ -56,6 +56,7 @@ namespace PrideMex.ApplicationRepository.Tests
 
             string program = Path.Combine(Dir, "program");
             Directory.CreateDirectory(program);
+            Directory.CreateDirectory(TempDir);
             foreach (string name in new[] { "PrideMex.ApplicationRepository.exe", "PrideMex.ApplicationRepository.exe.config", "System.Data.SQLite.dll",
                                             "System.Data.SQLite.dll.config", "Manifest.db", "scbbund.exe" })
             {
@@ -76,7 +77,8 @@ namespace PrideMex.ApplicationRepository.Tests
         {
             Program = Process.Start(new ProcessStartInfo("mono", "PrideMex.ApplicationRepository.exe")
             {
-                WorkingDirectory = ProgramDir, UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true
+                WorkingDirectory = ProgramDir, UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true,
+                EnvironmentVariables = { { "TMPDIR", TempDir } }
             });
             Program.ErrorDataReceived += (s, e) => { lock (Log) Log.AppendLine(e.Data); };
             Program.BeginErrorReadLine();
@@ -99,13 +101,16 @@ namespace PrideMex.ApplicationRepository.Tests
 
         public string ProgramDir { get { return Path.Combine(Dir, "program"); } }
 
-        public string PipeSocket { get { return Path.Combine(Path.GetTempPath(), "CoreFxPipe_" + PipePrefix + Program.Id); } }
+        // the program's own temp folder, outside its program folder: it disables its disk cleanup when it runs from the temp folder
+        public string TempDir { get { return Path.Combine(Dir, "tmp"); } }
+
+        public string PipeSocket { get { return Path.Combine(TempDir, "CoreFxPipe_" + PipePrefix + Program.Id); } }
 
         public void Connect()
         {
             _connection = new Connection(new ConnectionInfo
             {
-                Type = ConnectionType.NamedPipe, Mode = ConnectionMode.Client, PipeInfo = new NamedPipeConnectionInfo { PipeName = PipePrefix + Program.Id }
+                Type = ConnectionType.NamedPipe, Mode = ConnectionMode.Client, PipeInfo = new NamedPipeConnectionInfo { PipeName = PipeSocket }
             });
             _endPoint = _connection.CreateChannel("").CreateServiceEndPoint(new AppRepServiceMsgFactory());
             _endPoint.EventListener = this;
