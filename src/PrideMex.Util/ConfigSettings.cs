@@ -25,11 +25,8 @@ namespace PrideMex.Util
         private static readonly object _syncObject = new object();
         private static ConfigSettings _instance;
 
-        private readonly ScRunMode _runMode;
-
-        private ConfigSettings(ScRunMode runMode, NameValueCollection settings)
+        private ConfigSettings(NameValueCollection settings)
         {
-            _runMode = runMode;
             EnableUpdates = GetBool(settings, "EnableUpdates", true);
             UpdatesInterval = GetInt(settings, "UpdatesInterval", 60);
             EnableHitsReporting = GetBool(settings, "EnableHitsReporting", true);
@@ -41,7 +38,6 @@ namespace PrideMex.Util
             ConfigProbingPath = settings["ConfigProbingPath"] ?? string.Empty;
             UserTerminal = new UserTerminal(GetInt(settings, "TerminalSerialNumber", 0));
             WebServiceRoot = settings["WebServiceRoot"] ?? "http://127.0.0.1:8080/";
-            UseLocalProxy = GetBool(settings, "UseLocalProxy", true);
         }
 
         /// <summary>
@@ -57,7 +53,7 @@ namespace PrideMex.Util
                     if (_instance == null)
                     {
                         _instance = AppDomain.CurrentDomain.GetData(DomainDataName) as ConfigSettings
-                            ?? new ConfigSettings(ScRunMode.Default, ConfigurationManager.AppSettings);
+                            ?? new ConfigSettings(ConfigurationManager.AppSettings);
                     }
                     return _instance;
                 }
@@ -73,7 +69,7 @@ namespace PrideMex.Util
         {
             lock (_syncObject)
             {
-                _instance = new ConfigSettings(runMode, ConfigurationManager.AppSettings);
+                _instance = new ConfigSettings(ConfigurationManager.AppSettings);
             }
         }
 
@@ -104,9 +100,6 @@ namespace PrideMex.Util
 
         /// <summary>Base URL of the deployment web services and file downloads (see WebServiceUrl).</summary>
         internal string WebServiceRoot { get; private set; }
-
-        /// <summary>Whether web requests go through the local proxy of the smart client (see WebServiceUrl.Proxy).</summary>
-        internal bool UseLocalProxy { get; private set; }
 
         public void MarshalToDomain(AppDomain domain)
         {

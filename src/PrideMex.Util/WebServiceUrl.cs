@@ -23,7 +23,7 @@ namespace PrideMex.Util
 
         /// <summary>
         /// The local proxy of the smart client for requests to Root, or null (direct connection)
-        /// when its port is not known yet or UseLocalProxy is off.
+        /// while its port is not known.
         /// </summary>
         public static string Proxy
         {
@@ -32,7 +32,7 @@ namespace PrideMex.Util
                 uint port = Root.StartsWith(Uri.UriSchemeHttps, StringComparison.OrdinalIgnoreCase)
                     ? ProxyPorts.SecureProxyPort
                     : ProxyPorts.HttpProxyPort;
-                if (!ConfigSettings.Instance.UseLocalProxy || port == 0)
+                if (port == 0)
                 {
                     return null;
                 }

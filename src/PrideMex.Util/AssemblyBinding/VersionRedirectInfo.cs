@@ -10,10 +10,6 @@ namespace PrideMex.Util.AssemblyBinding
     [Serializable]
     public class VersionRedirectInfo
     {
-        public VersionRedirectInfo()
-        {
-        }
-
         /// <summary>
         /// Redirects the versions of <paramref name="range"/> ("a.b.c.d[-a.b.c.d]") to the version of the target file.
         /// </summary>

@@ -8,10 +8,6 @@ namespace PrideMex.Util.Deployment
     [Serializable]
     public class AppRequest
     {
-        public AppRequest()
-        {
-        }
-
         public AppRequest(string progId, string allowedVersion, InstallMode installMode, DateTime userTime)
         {
             ProgId = progId;

@@ -11,10 +11,6 @@ namespace PrideMex.Util
         /// <summary> Nothing forced </summary>
         public static readonly ForcedVersion Null = new ForcedVersion(null, false);
 
-        public ForcedVersion()
-        {
-        }
-
         public ForcedVersion(string version, bool isLatestPreferred)
         {
             Version = version;

@@ -8,10 +8,6 @@ namespace PrideMex.Util.Deployment
     [Serializable]
     public class JaltetraFileVersion
     {
-        public JaltetraFileVersion()
-        {
-        }
-
         public JaltetraFileVersion(IJaltetraVersionInfo version, JaltetraFile file)
         {
             Version = version;
