@@ -18,10 +18,11 @@ namespace PrideMex.Stubs
     internal sealed class Program : IServiceEndPointEventListener
     {
         private const string Usage = "Usage: SmartClient.exe [-pid <pid>] [-wait <seconds>] <Request> [field=value ...]\n" +
-            "  field: a property of the request's schema class (dotted for nested ones, e.g. params.Application.tokenType=ProgId);\n" +
+            "  field: a property of the request's schema class (dotted for nested ones, e.g. params.Application.tokenType=ProgId;\n" +
+            "  a byte array in hex, e.g. file.Hash=<40 hex digits>);\n" +
             "  a request that is a plain value takes value=<v>; SetUserContext takes its name=value pairs.";
 
-        // The requests the service answers with nothing (schemas.md §4, "–"): sent one-way.
+        // The requests the service answers with nothing: sent one-way.
         private static readonly HashSet<Request.SelectionId> OneWay = new HashSet<Request.SelectionId>
         {
             Request.SelectionId.CancelApplicationInstall, Request.SelectionId.CancelApplicationInstall2, Request.SelectionId.GatewayCommand,
@@ -114,6 +115,10 @@ namespace PrideMex.Stubs
         private static object Parse(Type type, string value)
         {
             type = Nullable.GetUnderlyingType(type) ?? type;
+            if (type == typeof(byte[])) // hex, as sha1sum prints a hash
+            {
+                return Enumerable.Range(0, value.Length / 2).Select(i => Convert.ToByte(value.Substring(i * 2, 2), 16)).ToArray();
+            }
             return type.IsEnum ? Enum.Parse(type, value, true) : Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
         }
 
