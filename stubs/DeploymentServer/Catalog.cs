@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Xml.Linq;
+using PrideMex.Util;
 using PrideMex.Util.Deployment;
 
 namespace PrideMex.Stubs
@@ -148,16 +149,12 @@ namespace PrideMex.Stubs
                 AppRelativePath = relativePath,
                 Length = new FileInfo(path).Length,
                 HashMethod = "SHA1",
+                Hash = FileUtil.ComputeSHA1Hash(path),
                 FullAssemblyName = ReadAssemblyName(path),
                 TrustLevel = (byte)trustLevel,
                 FullTrustFlag = trustLevel == TrustLevel.FullTrust,
                 PreFetch = string.Equals(relativePath, version.Version.MainAssembly, StringComparison.OrdinalIgnoreCase)
             };
-            using (var sha1 = SHA1.Create())
-            using (FileStream stream = File.OpenRead(path))
-            {
-                file.Hash = sha1.ComputeHash(stream);
-            }
             version.Files[file.Id] = path;
             return file;
         }
