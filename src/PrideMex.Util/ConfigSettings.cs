@@ -41,8 +41,8 @@ namespace PrideMex.Util
         }
 
         /// <summary>
-        /// The settings of this AppDomain: those marshaled from the parent domain, else those read at Initialize
-        /// (which runs with the default mode on first use).
+        /// The settings of this AppDomain: those marshaled from the parent domain, else those read from the
+        /// configuration file (at Initialize, or on first use).
         /// </summary>
         public static ConfigSettings Instance
         {

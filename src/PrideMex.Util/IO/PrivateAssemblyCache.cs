@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
-using System.Text;
+using PrideMex.Util.AssemblyBinding;
 
 namespace PrideMex.Util
 {
@@ -26,12 +26,7 @@ namespace PrideMex.Util
                 return null;
             }
 
-            var token = new StringBuilder();
-            foreach (byte b in name.GetPublicKeyToken() ?? new byte[0])
-            {
-                token.Append(b.ToString("x2"));
-            }
-            string folder = name.Version + "_" + name.CultureName + "_" + token;
+            string folder = name.Version + "_" + name.CultureName + "_" + AssemblyBindingUtil.PublicKeyTokenToString(name.GetPublicKeyToken());
             return Path.Combine(name.Name, folder, name.Name + ".dll");
         }
     }
