@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -213,7 +212,7 @@ namespace PrideMex.ApplicationRepository.Tests
             var exceptions = new ExceptionEvents(Path.Combine(_dir, "Exceptions.db"));
             var requests = new List<string>();
             var listener = new HttpListener();
-            int port = FreePort();
+            int port = ServiceFixture.FreePort();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
             var server = Task.Run(() => Serve(listener, requests));
@@ -245,15 +244,6 @@ namespace PrideMex.ApplicationRepository.Tests
             {
                 listener.Stop();
             }
-        }
-
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
 
         // Answers every SaveHits call as the hits web service does and keeps the request bodies.

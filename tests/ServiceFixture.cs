@@ -139,12 +139,7 @@ namespace PrideMex.ApplicationRepository.Tests
         /// <summary>Whether the program's log shows the text within the time given (its stderr is read as it comes).</summary>
         public bool WaitForLog(string text, int seconds = 20)
         {
-            Stopwatch wait = Stopwatch.StartNew();
-            while (!LogText.Contains(text) && wait.Elapsed < TimeSpan.FromSeconds(seconds))
-            {
-                System.Threading.Thread.Sleep(100);
-            }
-            return LogText.Contains(text);
+            return Jobs.Until(() => LogText.Contains(text), seconds);
         }
 
         /// <summary>Asks the program to stop, as Ctrl-C does; its exit code.</summary>
@@ -190,7 +185,7 @@ namespace PrideMex.ApplicationRepository.Tests
             File.WriteAllText(path, content);
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using PrideMex.ApplicationRepository.Schemas;
 using PrideMex.Util;
 using Xunit;
@@ -51,7 +49,7 @@ namespace PrideMex.ApplicationRepository.Tests
             Assert.True(Pushed(Request.SelectionId.UserLoginNotification).UserLoginNotification);
             Assert.Equal("77", Pushed(Request.SelectionId.SetUserContext).SetUserContext.Single(p => p.name == "BLP_USER_UUID").value);
             Assert.Equal(77, _service.Invoke(r => r.GetUUID = new GetUUIDRequest()).GetUUID);
-            Assert.True(Eventually(() => Count("Request: WebSvc.GetBackgroundDownloadInfo2") > updates)); // the proxy ports start the update
+            Assert.True(Jobs.Until(() => Count("Request: WebSvc.GetBackgroundDownloadInfo2") > updates)); // the proxy ports start the update
 
             _service.Send(r => r.ReportVersion = new ReportVersionRequest { ComponentName = "Launcher", Version = "1.2.3" });
             Assert.Equal("Deployment", Pushed(Request.SelectionId.ReportVersion).ReportVersion.ComponentName);
@@ -79,7 +77,7 @@ namespace PrideMex.ApplicationRepository.Tests
             int updates = Count("Request: WebSvc.GetBackgroundDownloadInfo2");
             uint port = (uint)_service.Port;
             Assert.Equal(0, _service.Invoke(r => r.SetProxies = new SetProxiesRequest { secureProxyPort = port, httpProxyPort = port, hfnProxyPort = port }).SetProxies.resultCode);
-            Assert.True(Eventually(() => Count("Request: WebSvc.GetBackgroundDownloadInfo2") > updates));
+            Assert.True(Jobs.Until(() => Count("Request: WebSvc.GetBackgroundDownloadInfo2") > updates));
         }
 
         [Fact]
@@ -130,8 +128,8 @@ namespace PrideMex.ApplicationRepository.Tests
             BlpAppVersions hello = Assert.Single(Versions("ProgId", "Hello", null, null));
             uint port = (uint)_service.Port;
             _service.Invoke(r => r.SetProxies = new SetProxiesRequest { secureProxyPort = port, httpProxyPort = port, hfnProxyPort = port });
-            Assert.True(Eventually(() => Installed(hello.Versions.Single(v => Number(v) == "2.0.0.0").Id)));
-            Assert.False(Installed(hello.Versions.Single(v => Number(v) == "1.0.0.0").Id));
+            Assert.True(Jobs.Until(() => _service.IsInstalled(ServiceFixture.HelloId, hello.Versions.Single(v => Number(v) == "2.0.0.0").Id)));
+            Assert.False(_service.IsInstalled(ServiceFixture.HelloId, hello.Versions.Single(v => Number(v) == "1.0.0.0").Id));
         }
 
         [Fact]
@@ -147,7 +145,7 @@ namespace PrideMex.ApplicationRepository.Tests
             Assert.Empty(global.Redirects);
 
             _service.Send(r => r.WriteLogEntryRequest = new WriteLogEntryRequest { source = "Launcher", category = 0, logLevel = 2, message = "written by the client" });
-            Assert.True(Eventually(() => Regex.IsMatch(_service.LogText, @"WARNING .*\[Launcher\] .*written by the client")));
+            Assert.True(Jobs.Until(() => Regex.IsMatch(_service.LogText, @"WARNING .*\[Launcher\] .*written by the client")));
         }
 
         private IList<BlpAppVersions> Versions(string appType, string app, string versionType, string version)
@@ -169,11 +167,6 @@ namespace PrideMex.ApplicationRepository.Tests
             GetForcedVersionResponse response = _service.Invoke(r => r.GetForcedVersion = "Hello").GetForcedVersion;
             Assert.Equal(0, response.result.resultCode);
             return response.version;
-        }
-
-        private bool Installed(string versionId)
-        {
-            return _service.Invoke(r => r.IsVersionInstalled = new IsVersionInstalledRequest { applicationId = ServiceFixture.HelloId, versionId = versionId }).IsVersionInstalled;
         }
 
         private Request Pushed(Request.SelectionId id)
@@ -202,20 +195,6 @@ namespace PrideMex.ApplicationRepository.Tests
                 list.Add(new NameValuePair { name = pairs[i], value = pairs[i + 1] });
             }
             return list;
-        }
-
-        private static bool Eventually(Func<bool> condition)
-        {
-            Stopwatch wait = Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (wait.Elapsed > TimeSpan.FromSeconds(30))
-                {
-                    return false;
-                }
-                Thread.Sleep(200);
-            }
-            return true;
         }
     }
 }
