@@ -80,7 +80,7 @@ namespace PrideMex.ApplicationDatabase.EventReporting
             _recordPersistInProgress = true;
             try
             {
-                for (EventNode node = _head; node != null; node = node.Next)
+                for (EventNode node = Interlocked.Exchange(ref _head, null); node != null; node = node.Next)
                 {
                     Interlocked.CompareExchange(ref _head, node.Next, node);
 
