@@ -47,7 +47,9 @@ namespace PrideMex.ApplicationRepository.Schemas
 
 		public object  Clone()
 		{
-        	return new ArrayOfString();
+        	ArrayOfString clone = new ArrayOfString();
+        	clone.d_string = d_string;
+        	return clone;
 		}
 		
 		#endregion ICloneable Members
