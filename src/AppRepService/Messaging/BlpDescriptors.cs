@@ -146,7 +146,9 @@ namespace PrideMex.ApplicationRepository.Schemas
 
 		public object  Clone()
 		{
-        	return new BlpFile();
+        	BlpFile copy = (BlpFile)this.MemberwiseClone();
+        	copy.d_Hash = d_Hash == null ? null : (byte[])d_Hash.Clone();
+        	return copy;
 		}
 		
 		#endregion ICloneable Members
@@ -376,7 +378,7 @@ namespace PrideMex.ApplicationRepository.Schemas
 				{
 					return false;
 				}
-				if ( d_Hash != other.d_Hash )
+				if ( !PrideMex.Util.FileUtil.AreBinaryEqual( d_Hash, other.d_Hash ) )
 				{
 					return false;
 				}
