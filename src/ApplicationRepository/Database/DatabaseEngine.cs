@@ -216,6 +216,10 @@ namespace PrideMex.ApplicationDatabase
                 if (cache == null)
                 {
                     cache = new CommandCache(_storage.GetConnection());
+                    lock (_caches)
+                    {
+                        _caches.Add(new WeakReference(cache));
+                    }
                     Thread.SetData(_slot, cache);
                 }
 
