@@ -130,7 +130,7 @@ namespace PrideMex.ApplicationRepository
     protected virtual void SaveHeaders(HttpWebResponse response)
     {
       _headers.CopyFrom(response.Headers, "Content-Encoding");
-      _headers.TargetDownloadBytes = _range != null ? _range.Length : response.ContentLength;
+      _headers.TargetDownloadBytes = _range != null ? _range.TotalLength : response.ContentLength;
       _headers.SaveTo(_content);
     }
 
