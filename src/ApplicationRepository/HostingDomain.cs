@@ -189,7 +189,16 @@ namespace PrideMex.ApplicationRepository
             var savedState = new Hashtable();
             if (install)
             {
-               ai.Install(savedState);
+               try
+               {
+                  ai.Install(savedState);
+                  ai.Commit(savedState);
+               }
+               catch (Exception)
+               {
+                  ai.Rollback(savedState);
+                  throw;
+               }
             }
             else
             {
