@@ -233,6 +233,7 @@ namespace PrideMex.ApplicationRepository
       {
         string fromPath;
         string toPath;
+        string backupPath = null;
 
         fromPath = string.Empty;
         toPath = string.Empty;
@@ -243,11 +244,24 @@ namespace PrideMex.ApplicationRepository
         }
         else
         {
-          File.Delete(targetPath);
+          backupPath = targetPath + ".tmp";
+          FileUtil.DeleteIfExists(backupPath);
+          File.Move(targetPath, backupPath);
           fromPath = masterPath;
           toPath = targetPath;
         }
-        CreateHardLink(toPath, fromPath);
+        try
+        {
+          CreateHardLink(toPath, fromPath);
+        }
+        catch
+        {
+          if (backupPath != null)
+            File.Move(backupPath, targetPath);
+          throw;
+        }
+        if (backupPath != null)
+          FileUtil.DeleteIfExists(backupPath);
       }
       catch (Exception e)
       {
