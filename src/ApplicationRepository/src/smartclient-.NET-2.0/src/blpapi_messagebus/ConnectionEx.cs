@@ -24,7 +24,8 @@ namespace Talrotro.Messaging {
                     }
                 }
                 catch (Exception e) {
-                    this._me._connectionStatusEventListener.OnError(this._me, e);
+                    IConnectionStatusEventListener listener = this._me.StatusEventListener;
+                    if (listener != null) listener.OnError(this._me, e);
                 }
             }
 
@@ -33,7 +34,8 @@ namespace Talrotro.Messaging {
                     this._me.EndConnect(ar);
                 }
                 catch (Exception e) {
-                    this._me._connectionStatusEventListener.OnError(this._me, e);
+                    IConnectionStatusEventListener listener = this._me.StatusEventListener;
+                    if (listener != null) listener.OnError(this._me, e);
                 }
             }
         }
