@@ -185,6 +185,7 @@ namespace Talrotro.Messaging {
         // private members
         //
         private readonly Dictionary<string, IConnection> _connections = new Dictionary<string, IConnection>();
+        private readonly Dictionary<IConnection, List<Action<Exception>>> _pendingConnects = new Dictionary<IConnection, List<Action<Exception>>>();
 
         protected EndPointManager() {
         }
@@ -199,6 +200,7 @@ namespace Talrotro.Messaging {
                     conn = new Connection(connInfo);
                     this._connections.Add(name, conn);
                     isNewConnection = true;
+                    this._pendingConnects[conn] = new List<Action<Exception>>();
                 }
             }
             return conn;
@@ -241,13 +243,31 @@ namespace Talrotro.Messaging {
                 try {
                     conn.BeginConnect(true, OnConnected<TEndPoint>, ar);
                 }
-                catch {
+                catch (Exception e) {
                     DestroyConnection(conn);
+                    CompleteWaiters(conn, e);
                     throw;
                 }
             }
             else {
-                ar.Complete(endPoint, true);
+                bool pending = false;
+                lock (this._connections) {
+                    List<Action<Exception>> waiters;
+                    if (this._pendingConnects.TryGetValue(conn, out waiters)) {
+                        waiters.Add(delegate(Exception error) {
+                            if (error == null) {
+                                ar.Complete(endPoint, false);
+                            }
+                            else {
+                                ar.Fail(error, false);
+                            }
+                        });
+                        pending = true;
+                    }
+                }
+                if (!pending) {
+                    ar.Complete(endPoint, true);
+                }
             }
 
             return ar;
@@ -260,11 +280,26 @@ namespace Talrotro.Messaging {
             try {
                 conn.EndConnect(ar);
                 state.Complete(endPoint, ar.CompletedSynchronously);
+                CompleteWaiters(conn, null);
 
             }
             catch (Exception e) {
                 DestroyConnection(conn);
                 state.Fail(e, ar.CompletedSynchronously);
+                CompleteWaiters(conn, e);
+            }
+        }
+
+        private void CompleteWaiters(IConnection conn, Exception error) {
+            List<Action<Exception>> waiters;
+            lock (this._connections) {
+                if (!this._pendingConnects.TryGetValue(conn, out waiters)) {
+                    return;
+                }
+                this._pendingConnects.Remove(conn);
+            }
+            foreach (Action<Exception> waiter in waiters) {
+                waiter(error);
             }
         }
 
