@@ -27,7 +27,7 @@ public class GetApplicationVersionsParams : EncodeableSequence, Encodeable, IClo
     }
     public Object Clone()
     {
-        return new PrideMex.ApplicationRepository.Schemas.GetApplicationVersionsParams();
+        return MemberwiseClone();
     }
     /// <summary>
     /// Resets the object to its initial state.
