@@ -23,7 +23,7 @@ public class GetApplicationVersionsRequest : EncodeableSequence, Encodeable, ICl
     }
     public Object Clone()
     {
-        return new PrideMex.ApplicationRepository.Schemas.GetApplicationVersionsRequest();
+        return MemberwiseClone();
     }
     /// <summary>
     /// Resets the object to its initial state.
