@@ -43,7 +43,7 @@ public class ReportHitAndSetLastAccessDateRequest : EncodeableSequence, Encodeab
     }
     public Object Clone()
     {
-        return new PrideMex.ApplicationRepository.Schemas.ReportHitAndSetLastAccessDateRequest();
+        return MemberwiseClone();
     }
     /// <summary>
     /// Resets the object to its initial state.
