@@ -37,7 +37,7 @@ public class VersionRedirectInfo : EncodeableSequence {
     }
 
     public object Clone() {
-        return new VersionRedirectInfo();
+        return MemberwiseClone();
     }
 
     public void reset() {
@@ -250,7 +250,10 @@ public class VersionRedirectInfo : EncodeableSequence {
     }
 
     public override int GetHashCode() {
-        return base.GetHashCode();
+        return (d_OldVersionPattern == null ? 0 : d_OldVersionPattern.GetHashCode())
+            ^ (d_OldVersionRangeBegin == null ? 0 : d_OldVersionRangeBegin.GetHashCode())
+            ^ (d_OldVersionRangeEnd == null ? 0 : d_OldVersionRangeEnd.GetHashCode())
+            ^ (d_NewVersion == null ? 0 : d_NewVersion.GetHashCode());
     }
 
     // helper methods
