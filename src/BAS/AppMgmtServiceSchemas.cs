@@ -126,7 +126,7 @@ namespace PrideMex.ApplicationRepository {
             }
 
             public Object Clone() {
-                return new BlpApplication();
+                return MemberwiseClone();
             }
 
             public void reset() {
@@ -599,7 +599,7 @@ namespace PrideMex.ApplicationRepository {
             }
 
             public Object Clone() {
-                return new BlpVersionNumber();
+                return MemberwiseClone();
             }
 
             public void reset() {
@@ -805,7 +805,7 @@ namespace PrideMex.ApplicationRepository {
             }
 
             public Object Clone() {
-                return new Schedule();
+                return MemberwiseClone();
             }
 
             public void reset() {
