@@ -133,6 +133,14 @@ AND ValueName = '{1}'",
         static EventPolicy()
         {
             isTracingEnabled = false;
+            Initialize();
+            try
+            {
+                MonitorRegistryValue();
+            }
+            catch
+            {
+            }
         }
     }
 }
