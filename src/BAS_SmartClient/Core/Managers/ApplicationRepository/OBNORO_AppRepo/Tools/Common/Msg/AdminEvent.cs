@@ -58,6 +58,9 @@ namespace Talrotro.Messaging.EventBus.Msg {
 				if (d_Properties != null || other.d_Properties != null) {
 					if (d_Properties == null || other.d_Properties == null) { return false; }
 					if (d_Properties.Count != other.d_Properties.Count) { return false; }
+					for (int i = 0; i < d_Properties.Count; i++) {
+						if (!Object.Equals(d_Properties[i], other.d_Properties[i])) { return false; }
+					}
 				}
 				return true;
 			}
@@ -65,7 +68,7 @@ namespace Talrotro.Messaging.EventBus.Msg {
 		}
 
 		public override int GetHashCode() {
-			return base.GetHashCode();
+			return d_Properties == null ? 0 : d_Properties.Count;
 		}
 
 		#region Private
