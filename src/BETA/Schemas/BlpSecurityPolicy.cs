@@ -79,9 +79,9 @@ public class BlpSecurityPolicy : EncodeableSequence
     public int ManipulateAttributes(AttributeManipulator manip)
     {
         d_HashMethod = manip.manipulateAttribute(d_HashMethod, ATTRIBUTE_INFO_ARRAY[0]);
-        manip.manipulateAttribute(d_Signature, ATTRIBUTE_INFO_ARRAY[1]);
+        d_Signature = manip.manipulateAttribute(d_Signature, ATTRIBUTE_INFO_ARRAY[1]);
         d_PolicyType = manip.manipulateAttribute(d_PolicyType, ATTRIBUTE_INFO_ARRAY[2]);
-        manip.manipulateAttribute(d_Policy, ATTRIBUTE_INFO_ARRAY[3]);
+        d_Policy = manip.manipulateAttribute(d_Policy, ATTRIBUTE_INFO_ARRAY[3]);
         return 0;
     }
     public int ManipulateAttribute(AttributeManipulator manip, int attributeId)
