@@ -845,7 +845,7 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
             if (bufList.Count > 0)
             {
                 Object firstOne = bufList[0];
-                if (firstOne is sbyte)
+                if (firstOne is byte || firstOne is sbyte)
                 {
                     return encodeByteArray(bbos, bufList, tagClass,
                             id, ainfo.formattingMode());
@@ -973,7 +973,7 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
             BerUtil.putIdentifierOctets(bbos, tagClass, 0, tagNumber);
             BerUtil.putLength(bbos, byteArray.Count);
             for (int i = 0; i < byteArray.Count; i++)
-                bbos.writeByte((Byte)byteArray[i]);
+                bbos.writeByte(byteArray[i] is sbyte ? unchecked((byte)(sbyte)byteArray[i]) : (Byte)byteArray[i]);
 
             return 0;
         }
