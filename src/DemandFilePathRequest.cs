@@ -54,7 +54,7 @@ namespace PrideMex.ApplicationRepository.Schemas
 
 		public object Clone()
 		{
-    		return new DemandFilePathRequest();
+    		return MemberwiseClone();
 		}
 
 		public void reset() {
