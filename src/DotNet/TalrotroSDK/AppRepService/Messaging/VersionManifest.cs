@@ -2,6 +2,7 @@ using System;
 
 using Talrotrolp.Bravelor.impl.infr.codec.encodeable;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace PrideMex.ApplicationRepository.Schemas
 {
@@ -155,11 +156,11 @@ namespace PrideMex.ApplicationRepository.Schemas
 			if ( o is VersionManifest )
 			{
 				VersionManifest other = (VersionManifest)o;
-				if ( d_Files != null && !d_Files.Equals( other.d_Files ) )
+				if ( d_Files != null && ( other.d_Files == null || !d_Files.SequenceEqual( other.d_Files ) ) )
 				{
 					return false;
 				}
-				if ( d_Dirs != null && !d_Dirs.Equals( other.d_Dirs ) )
+				if ( d_Dirs != null && ( other.d_Dirs == null || !d_Dirs.SequenceEqual( other.d_Dirs ) ) )
 				{
 					return false;
 				}
