@@ -46,7 +46,7 @@ namespace PrideMex.ApplicationRepository.Schemas
 
 		public object Clone()
 		{
-    		return new GetLocalFilePathRequest();
+    		return MemberwiseClone();
 		}
 
 		public void reset() {
