@@ -15,7 +15,7 @@ namespace PrideMex.ApplicationRepository.Schemas {
 		
 		public object Clone() 
 		{
-			return new GetEnvironmentInfoResponse();
+			return MemberwiseClone();
 		}
 
 		public void reset()
