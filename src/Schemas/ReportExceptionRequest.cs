@@ -25,7 +25,7 @@ namespace PrideMex.ApplicationRepository.Schemas {
         }
         
         public object Clone() {
-            return new ReportExceptionRequest();
+            return MemberwiseClone();
         }
         
         public void reset() {
