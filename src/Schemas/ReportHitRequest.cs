@@ -41,7 +41,7 @@ namespace PrideMex.ApplicationRepository.Schemas {
         }
         
         public object Clone() {
-            return new ReportHitRequest();
+            return MemberwiseClone();
         }
         
         public void reset() {
