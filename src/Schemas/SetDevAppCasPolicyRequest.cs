@@ -21,7 +21,7 @@ namespace PrideMex.ApplicationRepository.Schemas {
         }
         
         public object Clone() {
-            return new SetDevAppCasPolicyRequest();
+            return MemberwiseClone();
         }
         
         public void reset() {
