@@ -26,7 +26,7 @@ namespace PrideMex.ApplicationRepository.Schemas {
         }
         
         public object Clone() {
-            return new SetProxiesRequest();
+            return MemberwiseClone();
         }
         
         public void reset() {
