@@ -20,7 +20,7 @@ namespace PrideMex.ApplicationRepository.Schemas {
         }
         
         public object Clone() {
-            return new TokenValueAndType();
+            return MemberwiseClone();
         }
         
         public void reset() {
