@@ -524,7 +524,7 @@ namespace PrideMex.ApplicationRepository.Service.Messaging
                 convertedJaltetraVersion.MinClientVersion = Convert(jaltetraVersion.MinClientVersion);
             }
             convertedJaltetraVersion.ReleaseType = (ReleaseType)Enum.Parse(typeof(ReleaseType), jaltetraVersion.ReleaseType);
-            if (jaltetraVersion.Schedule.ScheduleType != "")
+            if (jaltetraVersion.Schedule != null && jaltetraVersion.Schedule.ScheduleType != "")
             {
                 switch ((ScheduleType)Enum.Parse(typeof(ScheduleType), jaltetraVersion.Schedule.ScheduleType))
                 {
