@@ -677,7 +677,7 @@ namespace Talrotrolp.Bravelor.impl.infr.io
                 return false;
             int i = this.Position;
             for (int j = this.Limit - 1, k = that.Limit - 1; j >= i; j--, k--)
-                if (this.hb[j] != that.hb[k])
+                if (this.hb[this.ix(j)] != that.hb[that.ix(k)])
                     return false;
             return true;
         }
@@ -690,15 +690,15 @@ namespace Talrotrolp.Bravelor.impl.infr.io
             int number = 0;
             for (int i = this.Position; i < this.Limit; i++)
             {
-                int posInInt = i % 4;
+                int posInInt = (i - this.Position) % 4;
                 if (posInInt == 0)
                 {
                     h = h * 17 + number;
                     number = 0; 
                 }
-                number |= hb[i] << 8 * posInInt;
+                number |= hb[ix(i)] << 8 * posInInt;
             }
-            return h;
+            return h * 17 + number;
         }
 
     }
