@@ -297,7 +297,7 @@ namespace Talrotrolp.Bravelor.impl.infr.io
             int newSize = size > d_bufSize ? size : d_bufSize;
             d_currentBuffer = ByteBuffer.allocate(newSize);
             d_bbArray.Add(d_currentBuffer);
-            d_currentBufferIndex++;
+            d_currentBufferIndex = d_bbArray.Count - 1;
         }
 
         private class BbosMarker
