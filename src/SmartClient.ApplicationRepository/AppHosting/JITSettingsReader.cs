@@ -204,7 +204,7 @@ namespace PrideMex.ApplicationRepository
 					{
 						case "id" :
 							list.Add(reader.ReadElementString());
-							break;
+							continue;
 
 						default :
 							reader.Skip();
@@ -266,7 +266,7 @@ namespace PrideMex.ApplicationRepository
 									{
 										list.Add(assemblyInfo);
 									}
-									break;
+									continue;
 				
 								default :
 									reader.Skip();
@@ -315,7 +315,7 @@ namespace PrideMex.ApplicationRepository
 							
 							// Ignore because we don't support method level inclusion
 							IgnoreNode("type", reader);
-							break;
+							continue;
 		
 						default :
 							reader.Skip();
