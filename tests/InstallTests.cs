@@ -380,6 +380,7 @@ namespace PrideMex.ApplicationRepository.Tests
             Assert.Equal("1.0.0.0", TargetedVersions.ParseFirst("require-specific-version,1.0.0.0").ToString());
             // a required version: every other version the server allows becomes prohibited
             Assert.Equal("n2.0.0.0;r0,1.0.0.0;r0", TargetedVersions.ComposeAllowedStringToExcludeNonTargetedVersion("2.0.0.0;r0,1.0.0.0;r0", new TargetedVersion(new Version(1, 0, 0, 0))));
+            Assert.Equal("n2.0.0.0,1.0.0.0;r0", TargetedVersions.ComposeAllowedStringToExcludeNonTargetedVersion("2.0.0.0,1.0.0.0;r0", new TargetedVersion(new Version(1, 0, 0, 0))));
         }
 
         [Fact]

@@ -67,7 +67,7 @@ namespace PrideMex.ApplicationRepository
             var prohibitedTargetVer = new StringBuilder();
             foreach (var key in reversed)
             {
-                prohibitedTargetVer.AppendFormat("{0},", new TargetedVersion(key.Version, key.RpvId, key.SecurityPolicyHashToken, key != matchedVersion, key.RequiresInstall));
+                prohibitedTargetVer.AppendFormat("{0},", new TargetedVersion(key.Version, key.HasValidRpvId ? key.RpvId : -1, key.SecurityPolicyHashToken, key != matchedVersion, key.RequiresInstall));
             }
 
             prohibitedTargetVer.Length--; // remove the last ','
@@ -91,7 +91,7 @@ namespace PrideMex.ApplicationRepository
 
                 if (tVer.Version == version.Value.Version)
                 {
-                    if (version.Value.HasValidRpvId && tVer.RpvId != version.Value.RpvId)
+                    if (version.Value.HasValidRpvId && (!tVer.HasValidRpvId || tVer.RpvId != version.Value.RpvId))
                     {
                         continue;
                     }
@@ -101,7 +101,7 @@ namespace PrideMex.ApplicationRepository
                     }
                     if (compatibleVersion == null || tVer > compatibleVersion.Value)
                     {
-                        compatibleVersion = new TargetedVersion(tVer.Version, tVer.RpvId, tVer.SecurityPolicyHashToken, false, tVer.RequiresInstall);
+                        compatibleVersion = new TargetedVersion(tVer.Version, tVer.HasValidRpvId ? tVer.RpvId : -1, tVer.SecurityPolicyHashToken, false, tVer.RequiresInstall);
                     }
                 }
             }
