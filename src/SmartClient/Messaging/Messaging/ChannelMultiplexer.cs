@@ -247,7 +247,7 @@ namespace Talrotro.Messaging
         private bool TryGetChannel(String name, out Channel channel)
         {
             channel = null;
-            lock (_channels)
+            lock (_syncObj)
             {
                 if (string.IsNullOrEmpty(name))
                 {
