@@ -93,6 +93,10 @@ namespace Talrotro.Messaging
             {
                 pipe.Dispose();
                 RaiseErrorEvent(e);
+                if (!_bStop)
+                {
+                    BeginAccept(true);
+                }
                 return;
             }
 
