@@ -299,6 +299,7 @@ namespace Talrotro.Messaging
                             return;
                         }
 
+                        List<AsyncResult> expired = new List<AsyncResult>();
                         lock (_table)
                         {
                             List<int> removedid = new List<int>();
@@ -317,8 +318,16 @@ namespace Talrotro.Messaging
 
                             foreach (int id in removedid)
                             {
+                                AsyncResult expiredAr = _table[id].Request as AsyncResult;
+                                if (null != expiredAr)
+                                    expired.Add(expiredAr);
                                 _table.Remove(id);
                             }
+                        }
+
+                        foreach (AsyncResult timedOutAr in expired)
+                        {
+                            timedOutAr.Fail(new TimeoutException("request timed out"));
                         }
                     }
                     finally
