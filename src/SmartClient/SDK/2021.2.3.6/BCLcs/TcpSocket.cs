@@ -106,7 +106,18 @@ namespace Talrotro.Messaging
         /// <returns></returns>
         public IAsyncResult BeginOpen(AsyncCallback callback, object state, int timeoutMilliseconds)
         {
-            return BeginOpen(callback, state);
+            IAsyncResult openAr = BeginOpen(callback, state);
+            if (timeoutMilliseconds >= 0 && !openAr.IsCompleted)
+            {
+                ThreadPool.RegisterWaitForSingleObject(openAr.AsyncWaitHandle, (s, timedOut) =>
+                {
+                    if (timedOut && !openAr.IsCompleted)
+                    {
+                        AbortOpen();
+                    }
+                }, null, timeoutMilliseconds, true);
+            }
+            return openAr;
         }
 
         /// <summary>
@@ -330,6 +341,28 @@ namespace Talrotro.Messaging
             _listenSocket = new Socket(endPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             _listenSocket.Bind(endPoint);
             _listenSocket.Listen(1);
+        }
+
+        private void AbortOpen()
+        {
+            try
+            {
+                if (_isServer)
+                {
+                    CloseListenSocket();
+                }
+                else
+                {
+                    Socket socket = _socket;
+                    if (null != socket)
+                    {
+                        socket.Close();
+                    }
+                }
+            }
+            catch
+            {
+            }
         }
 
         private void CloseListenSocket()
