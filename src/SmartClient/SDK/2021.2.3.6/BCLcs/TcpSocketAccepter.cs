@@ -104,6 +104,10 @@ namespace Talrotro.Messaging
 
             if (isError)
             {
+                if (!_bStop)
+                {
+                    BeginAccept(true);
+                }
                 return;
             }
 
