@@ -79,6 +79,7 @@ namespace Talrotro.Messaging.EventBus
             };
 
             EventBusResponse response = (EventBusResponse) d_endpoint.InvokeRequest(request);
+            CheckGenericResponse(response);
             Msg.Response.SelectionId selectionId = response.Msg.GetSelectionId();
             if (selectionId != Msg.Response.SelectionId.GenericResponse &&
                 selectionId == Msg.Response.SelectionId.ConnectResponse)
