@@ -1009,7 +1009,19 @@ namespace PrideMex.ApplicationRepository.Schemas
 
     public override int GetHashCode() 
     {
-      return base.GetHashCode();
+      unchecked {
+        int hash = 17;
+        hash = hash * 31 + (d_AppId == null ? 0 : d_AppId.GetHashCode());
+        hash = hash * 31 + (d_Id == null ? 0 : d_Id.GetHashCode());
+        hash = hash * 31 + d_BlackListFlag.GetHashCode();
+        hash = hash * 31 + d_FullTrustFlag.GetHashCode();
+        hash = hash * 31 + d_TrustLevel;
+        hash = hash * 31 + d_FormsEntryToken;
+        hash = hash * 31 + d_WpfEntryToken;
+        hash = hash * 31 + d_Installed.GetHashCode();
+        hash = hash * 31 + d_Verified.GetHashCode();
+        return hash;
+      }
     }
     
     private void init()
