@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PrideMex.Util;
 using Talrotrolp.Bravelor;
 using Talrotrolp.Bravelor.impl.utils.schemautils;
@@ -536,7 +537,7 @@ public class ApplicationDescription: EncodeableSequence, ICloneable {
             if (d_TrustLevel != a.d_TrustLevel) return false;
             if (d_UsesConfigFile != a.d_UsesConfigFile) return false;
             if (null != d_PrivateBinPaths) {
-                if (!d_PrivateBinPaths.Equals(a.d_PrivateBinPaths)) return false;
+                if (a.d_PrivateBinPaths == null || !d_PrivateBinPaths.SequenceEqual(a.d_PrivateBinPaths)) return false;
             }
             if (null != d_Version) {
                 if (!d_Version.Equals(a.d_Version)) return false;
@@ -586,7 +587,7 @@ public class ApplicationDescription: EncodeableSequence, ICloneable {
                 if (!d_InstallMode.Equals(a.d_InstallMode)) return false;
             }
             if (null != d_VersionManifestRedirects) {
-                if (!d_VersionManifestRedirects.Equals(a.d_VersionManifestRedirects)) return false;
+                if (a.d_VersionManifestRedirects == null || !d_VersionManifestRedirects.SequenceEqual(a.d_VersionManifestRedirects)) return false;
             }
             if (d_SecurityPolicy != null) {
                 if (!d_SecurityPolicy.Equals(a.d_SecurityPolicy)) return false;
