@@ -151,7 +151,7 @@ namespace Talrotro.Util
                         _p = buf.buf;
                         _localEnd = end;
                         _localPos = end - (size2 - startPos);
-                        _pos = _msgLen - 1 - pos;
+                        _pos = _msgLen - 1 - (size2 - 4);
                         return _pos;
                     }
 
