@@ -31,7 +31,7 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.ber
         public static int select(byte[] ba,
                                         AttributeInfo ainfo)
         {
-            switch (ainfo.formattingMode())
+            switch (ainfo.formattingMode() & BerConstants.TYPE_MASK)
             {
                 case (BerConstants.DEFAULT):
                     return OCTET_STRING;
