@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Talrotrolp.Bravelor.impl.infr.codec.encodeable;
 using System.Xml.Serialization;
 using Talrotrolp.Bravelor;
@@ -120,7 +121,7 @@ namespace PrideMex.ApplicationRepository.Schemas {
 									 return false;
 							}
 
-							if (d_file != null && !d_file.Equals(lhs.d_file)) {
+							if (d_file != null && (lhs.d_file == null || !d_file.SequenceEqual(lhs.d_file))) {
 									 return false;
 							}
 
