@@ -27,10 +27,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
         public static int encodeNull(ByteBufferOutputStream bbos, int tagClass,
             int tagNumber, int formattingMode)
         {
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                        32, tagNumber);
+                        BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 // Putting empty sequence ie. first putting end of content
                 BerUtil.putEndOfContentOctets(bbos);
@@ -55,10 +55,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
             bool? theBool, int tagClass, int tagNumber, int formattingMode)
         {
             int error = 0;
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                    32, tagNumber);
+                    BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 if (theBool != null)
                 {
@@ -90,10 +90,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
             bool isUnsigned)
         {
             int error = 0;
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                    32, tagNumber);
+                    BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 if (b != null)
                 {
@@ -129,10 +129,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
             int formattingMode, bool isUnsigned)
         {
             int error = 0;
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                    32, tagNumber);
+                    BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 if (i != null)
                 {
@@ -164,10 +164,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
             int formattingMode, bool isUnsigned)
         {
             int error = 0;
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                    32, tagNumber);
+                    BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 if (i != null)
                 {
@@ -199,10 +199,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
             int formattingMode, bool isUnsigned)
         {
             int error = 0;
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                    32, tagNumber);
+                    BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 if (l != null)
                 {
@@ -233,10 +233,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
             int formattingMode, bool isUnsigned)
         {
             int error = 0;
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                    32, tagNumber);
+                    BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 if (f != null)
                 {
@@ -267,10 +267,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
             bool isUnsigned)
         {
             int error = 0;
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                    32, tagNumber);
+                    BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 if (d != null)
                 {
@@ -299,10 +299,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
             String s, int tagClass, int tagNumber, int formattingMode)
         {
             int error = 0;
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                        32, tagNumber);
+                        BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 if (s != null)
                 {
@@ -330,10 +330,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
             EncodeableSequence seq, int tagClass, int tagNumber, int formattingMode)
         {
             int error = 0;
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                     32, tagNumber);
+                     BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 if (null != seq)
                     error = encode(bbos, seq, tagClass, 0, formattingMode);
@@ -358,10 +358,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
             EncodeableChoice choice, int tagClass, int tagNumber, int formattingMode)
         {
             int error = 0;
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                     32, tagNumber);
+                     BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 if (null != choice)
                     error = encode(bbos, choice, tagClass, 0, formattingMode);
@@ -389,10 +389,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
             int tagNumber, int formattingMode, DateTimeType dateTimeType)
         {
             int error = 0;
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                    32, tagNumber);
+                    BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 if (dateTime != null)
                 {
@@ -413,10 +413,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
         public static int encode(ByteBufferOutputStream bbos, bool b,
             int tagClass, int tagNumber, int formattingMode)
         {
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                    32, tagNumber);
+                    BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 BerUtil.putIdentifierOctets(bbos, tagClass,
                     0, tagNumber);
@@ -445,10 +445,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
         public static int encode(ByteBufferOutputStream bbos, byte b, int tagClass,
             int tagNumber, int formattingMode, bool isUnsigned)
         {
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                    32, tagNumber);
+                    BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 BerUtil.putIdentifierOctets(bbos, tagClass,
                     0, tagNumber);
@@ -507,10 +507,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
         public static int encode(ByteBufferOutputStream bbos, short s, int tagClass,
             int tagNumber, int formattingMode, bool isUnsigned)
         {
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                    32, tagNumber);
+                    BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 BerUtil.putIdentifierOctets(bbos, tagClass,
                     0, tagNumber);
@@ -553,10 +553,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
         public static int encode(ByteBufferOutputStream bbos, int i, int tagClass, int tagNumber,
             int formattingMode, bool isUnsigned)
         {
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                    32, tagNumber);
+                    BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 BerUtil.putIdentifierOctets(bbos, tagClass,
                     0, tagNumber);
@@ -598,10 +598,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
         public static int encode(ByteBufferOutputStream bbos, long l, int tagClass,
             int tagNumber, int formattingMode, bool isUnsigned)
         {
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                    32, tagNumber);
+                    BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 BerUtil.putIdentifierOctets(bbos, tagClass, 0, tagNumber);
                 if (isUnsigned)
@@ -640,10 +640,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
         public static int encode(ByteBufferOutputStream bbos, float f,
             int tagClass, int tagNumber, int formattingMode)
         {
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                    32, tagNumber);
+                    BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 BerUtil.putIdentifierOctets(bbos, tagClass, 0, tagNumber);
                 BerUtil.putValue(bbos, f);
@@ -669,10 +669,10 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
         public static int encode(ByteBufferOutputStream bbos, double d,
             int tagClass, int tagNumber, int formattingMode)
         {
-            if ((formattingMode & 524288) != 0)
+            if ((formattingMode & BerConstants.IS_NILLABLE) != 0)
             {
                 BerUtil.putIdentifierOctets(bbos, tagClass,
-                    32, tagNumber);
+                    BerConstants.CONSTRUCTED, tagNumber);
                 BerUtil.putIndefiniteLengthOctet(bbos);
                 BerUtil.putIdentifierOctets(bbos, tagClass, 0, tagNumber);
                 BerUtil.putValue(bbos, d);
@@ -725,16 +725,16 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
                 {
                     switch (ainfo.formattingMode())
                     {
-                        case 0:
+                        case BerConstants.DEFAULT:
                             return encodeByteArray(bbos, array,
                                 tagClass, tagNumber, ainfo.formattingMode());
-                        case 3:
+                        case BerConstants.BASE64:
                             return encodeByteArray(bbos, array,
                                 tagClass, tagNumber, ainfo.formattingMode());
-                        case 2:
+                        case BerConstants.HEX:
                             return encodeByteArray(bbos, array,
                                 tagClass, tagNumber, ainfo.formattingMode());
-                        case 4:
+                        case BerConstants.TEXT:
                             return encodeByteArray(bbos, array,
                                 tagClass, tagNumber, ainfo.formattingMode());
                     }
@@ -743,7 +743,7 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
             // now we have turned to a var-size list (to support smaller encoding).
 
             BerUtil.putIdentifierOctets(bbos, tagClass,
-                32, tagNumber);
+                BerConstants.CONSTRUCTED, tagNumber);
             BerUtil.putIndefiniteLengthOctet(bbos);
 
             // Elements are never nullable so it does not matter what
@@ -786,16 +786,16 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
                 {
                     switch (ainfo.formattingMode())
                     {
-                        case 0:
+                        case BerConstants.DEFAULT:
                             return encodeByteArray(bbos, (IList<byte>)array,
                                 tagClass, tagNumber, ainfo.formattingMode());
-                        case 3:
+                        case BerConstants.BASE64:
                             return encodeByteArray(bbos, (IList<byte>)array,
                                 tagClass, tagNumber, ainfo.formattingMode());
-                        case 2:
+                        case BerConstants.HEX:
                             return encodeByteArray(bbos, (IList<byte>)array,
                                 tagClass, tagNumber, ainfo.formattingMode());
-                        case 4:
+                        case BerConstants.TEXT:
                             return encodeByteArray(bbos, (IList<byte>)array,
                                 tagClass, tagNumber, ainfo.formattingMode());
                     }
@@ -804,7 +804,7 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
             // now we have turned to a var-size list (to support smaller encoding).
 
             BerUtil.putIdentifierOctets(bbos, tagClass,
-                32, tagNumber);
+                BerConstants.CONSTRUCTED, tagNumber);
             BerUtil.putIndefiniteLengthOctet(bbos);
 
             // Elements are never nullable so it does not matter what
@@ -854,7 +854,7 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
             // now we have turned to a var-size list (to support smaller encoding).
 
             BerUtil.putIdentifierOctets(bbos, tagClass,
-                32, id);
+                BerConstants.CONSTRUCTED, id);
             BerUtil.putIndefiniteLengthOctet(bbos);
 
             // Elements are never nullable so it does not matter what
@@ -882,7 +882,7 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
             BerEncoderUtil_Visitor visitor = new BerEncoderUtil_Visitor(bbos, 0x80);
 
             BerUtil.putIdentifierOctets(bbos, tagClass,
-                    32, tagNumber);
+                    BerConstants.CONSTRUCTED, tagNumber);
             BerUtil.putIndefiniteLengthOctet(bbos);
             int error = sequence.AccessAttributes(visitor);
             if (error != 0) return -1;
@@ -905,7 +905,7 @@ namespace Talrotrolp.Bravelor.impl.infr.codec.encodeable
             int formattingMode)
         {
             BerUtil.putIdentifierOctets(bbos, tagClass,
-                    32, tagNumber);
+                    BerConstants.CONSTRUCTED, tagNumber);
 
             BerUtil.putIndefiniteLengthOctet(bbos);
 
