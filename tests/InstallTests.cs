@@ -160,7 +160,7 @@ namespace PrideMex.ApplicationRepository.Tests
         [Fact]
         public void CancelApplicationInstall2_StopsTheRunningInstall_AndLeavesItToTheBackground()
         {
-            // the cancelled request itself stays unanswered, as the code has it (the rulings leave that wait)
+            // the cancelled request itself stays unanswered, as the code has it
             Task.Run(() => _service.Request("Slow", "obtain-from-server"));
             Assert.True(Jobs.Until(() => _service.LogText.Contains("Requesting Slow.dll")));
 
