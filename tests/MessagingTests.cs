@@ -123,6 +123,11 @@ namespace PrideMex.ApplicationRepository.Tests
                 IEventEndPoint again = EventBus.Connect(domain, "s", "owner");
                 Assert.Equal("owner", again.Id);
                 Assert.Equal(AdminEventType.BROKER_INFO, again.QueryBrokerInfo().EventType);
+
+                // an owner alone on its topic closes it when it unsubscribes
+                again.SubscribeEx("mine", new OpenTopicParams { IsOwner = true }, (s, e) => { });
+                again.Unsubscribe("mine");
+                Assert.DoesNotContain("topic:mine", again.QueryBrokerInfo().Properties["print"]);
                 again.Disconnect();
                 other.Disconnect();
             }

@@ -310,12 +310,12 @@ namespace Talrotro.Messaging.EventBus
 
                         toClient.NotifyLeave(topic, fromClient);
                     }
+                }
 
-                    // notify topic closure if topic owner leaves
-                    if (topic.Owner == fromClient.ClientId)
-                    {
-                        CloseTopic(topic, fromClient);
-                    }
+                // notify topic closure if topic owner leaves
+                if (topic.Owner == fromClient.ClientId)
+                {
+                    CloseTopic(topic, fromClient);
                 }
             }
 
