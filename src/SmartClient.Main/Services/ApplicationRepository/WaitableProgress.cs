@@ -19,8 +19,8 @@ namespace PrideMex.ApplicationRepository
         {
             get
             {
-                while (!_done)
-                    lock (_synch)
+                lock (_synch)
+                    while (!_done)
                         System.Threading.Monitor.Wait(_synch);
 
                 return _success;
