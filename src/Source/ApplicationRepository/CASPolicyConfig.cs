@@ -626,6 +626,9 @@ namespace PrideMex.ApplicationRepository
 
             // Replace the port number.
             strPolicy = strPolicy.Replace("{WebProxyPort}", httpProxyPort.ToString());
+
+            // Replace the port number.
+            strPolicy = strPolicy.Replace("{HFNProxyPort}", hfnProxyPort.ToString());
             return strPolicy;
         }
         #endregion // Internal methods
