@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
@@ -94,6 +95,14 @@ namespace PrideMex.ApplicationRepository.Tests
             Assert.True(new FileDownloader(LocalFileStore.Current, file, context).Download());
             Assert.Equal(HelloTwo, File.ReadAllBytes(Path.Combine(root, "Hello.dll")));
             Assert.Contains("Download " + file.Id + " bytes=10-", File.ReadAllText(Path.Combine(_dir, "server.log")));
+
+            // a fragment that is not the gzip it is said to be: nothing is left as the master
+            var undecodable = new JaltetraFile { Id = Guid.NewGuid().ToString() };
+            using (Stream input = new GZipStream(new MemoryStream(HelloTwo), CompressionMode.Decompress))
+            {
+                Assert.ThrowsAny<Exception>(() => MasterFilesContainer.Add(input, undecodable));
+            }
+            Assert.False(File.Exists(FileUtil.GetDefaultMasterPath(MasterFilesContainer.EnsureRootDirectoryExists(), undecodable.Id)));
         }
     }
 }

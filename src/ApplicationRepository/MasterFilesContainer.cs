@@ -588,9 +588,10 @@ namespace PrideMex.ApplicationRepository
 
     public static void Add(Stream inputStream, JaltetraFile file)
     {
-      using (Stream targetStream = new AtomicWriteStream(FileUtil.GetDefaultMasterPath(_rootDir, file.Id)))
+      using (AtomicWriteStream targetStream = new AtomicWriteStream(FileUtil.GetDefaultMasterPath(_rootDir, file.Id)))
       {
         FileUtil.CopyStream(inputStream, targetStream);
+        targetStream.Complete();
       }
     }
     #endregion
